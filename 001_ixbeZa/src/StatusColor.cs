@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class StatusColor
+{
+    public Color color;
+    public FishStates state;
+    public float minPercentage;
+    public float maxPercentage;
+}
