@@ -7,7 +7,6 @@
  * and reports the list. Off Android, native calls are skipped and login reports failure.
  */
 using UnityEngine;
-using QuaviFen.Storage;
 using System;
 using System.Collections;
 using BestHTTP.JSON;
@@ -50,8 +49,8 @@ public class GoogleFitApiController : BaseDataController
 		// Each call adds another subscription, so it runs once per instance from the constructor.
 		TrackingPluginListener.instance.NativeLoginComplete += OnLoginComplete;
 		TrackingPluginListener.instance.NativeStepsTodayCallback += DoneFetchingTodayDataFromGoogle;
-		TrackingPluginListener.instance.NativeDailyStepHistoryCallback += DoneFetchingHourlyDataFromGoogle;
-		TrackingPluginListener.instance.NativeHourlyStepHistoryCallback += DoneFetchingDailyDataFromGoogle;
+		TrackingPluginListener.instance.NativeDailyStepHistoryCallback += DoneFetchingDailyDataFromGoogle;
+		TrackingPluginListener.instance.NativeHourlyStepHistoryCallback += DoneFetchingHourlyDataFromGoogle;
 	}
 
 	#region Class functions

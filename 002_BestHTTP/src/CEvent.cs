@@ -1,0 +1,6 @@
+/*
+ * The argument of a DataEventHandlerFunction; it carries nothing.
+ */
+public class CEvent
+{
+}

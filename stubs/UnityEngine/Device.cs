@@ -1,0 +1,208 @@
+/*
+ * Stand-in for the device the game runs on and for the renderer: it turns device commands (taps,
+ * drags, holds, shakes, UI clicks, app links, album picks, waiting, pausing, quitting) into the
+ * input and messages the engine delivers, and `show` prints what the screen shows as text: each
+ * visible object with its screen position, and the content of texts, buttons, toggles and sliders.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Standin
+{
+	public static class Device
+	{
+		static readonly CultureInfo inv = CultureInfo.InvariantCulture;
+
+		static float F(string s) { return float.Parse(s, inv); }
+
+		static Input.FrameState Finger(Vector2 at, Vector2 delta, TouchPhase phase)
+		{
+			Input.FrameState f = new Input.FrameState();
+			f.touches.Add(new Touch { fingerId = 0, position = at, deltaPosition = delta, phase = phase, tapCount = 1 });
+			return f;
+		}
+
+		/// <summary>Plays the queued input, one frame each, then one more frame.</summary>
+		static void Play()
+		{
+			while (Input.Pending > 0) Player.Frame();
+			Player.Frame();
+		}
+
+		public static void Tap(float x, float y)
+		{
+			Vector2 p = new Vector2(x, y);
+			Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Began));
+			Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Ended));
+			Play();
+		}
+
+		/// <summary>The finger goes down, waits a frame, moves to the end over the given time, and lifts.</summary>
+		public static void Drag(Vector2 from, Vector2 to, float seconds)
+		{
+			int steps = Math.Max(2, (int)Math.Round(seconds / Player.FrameTime));
+			Input.Enqueue(Finger(from, Vector2.zero, TouchPhase.Began));
+			Input.Enqueue(Finger(from, Vector2.zero, TouchPhase.Stationary));
+			Vector2 last = from;
+			for (int i = 1; i <= steps; i++)
+			{
+				Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
+				Input.Enqueue(Finger(p, p - last, TouchPhase.Moved));
+				last = p;
+			}
+			Input.Enqueue(Finger(to, Vector2.zero, TouchPhase.Ended));
+			Play();
+		}
+
+		public static void Hold(float x, float y, float seconds)
+		{
+			Vector2 p = new Vector2(x, y);
+			Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Began));
+			for (int i = 0; i < (int)Math.Round(seconds / Player.FrameTime); i++) Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Stationary));
+			Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Ended));
+			Play();
+		}
+
+		/// <summary>Two fingers move apart (a positive change) or together, over half a second.</summary>
+		public static void Pinch(float x, float y, float change)
+		{
+			int steps = 15;
+			float start = 200, end = Math.Max(20, 200 + change);
+			for (int i = 0; i <= steps; i++)
+			{
+				float gap = start + (end - start) * i / steps, before = start + (end - start) * Math.Max(0, i - 1) / steps;
+				TouchPhase phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+				Input.FrameState f = new Input.FrameState();
+				f.touches.Add(new Touch { fingerId = 0, position = new Vector2(x - gap / 2, y), deltaPosition = new Vector2(-(gap - before) / 2, 0), phase = phase });
+				f.touches.Add(new Touch { fingerId = 1, position = new Vector2(x + gap / 2, y), deltaPosition = new Vector2((gap - before) / 2, 0), phase = phase });
+				Input.Enqueue(f);
+			}
+			Play();
+		}
+
+		/// <summary>The device is shaken left and right for a second.</summary>
+		public static void Shake()
+		{
+			for (int i = 0; i < 30; i++)
+			{
+				Input.FrameState f = new Input.FrameState();
+				f.acceleration = new Vector3(i % 6 < 3 ? 2.5f : -2.5f, -1, 0);
+				f.userAcceleration = new Vector3(i % 6 < 3 ? 3f : -3f, 0, 0);
+				Input.Enqueue(f);
+			}
+			Play();
+		}
+
+		static GameObject Named(string name)
+		{
+			return Player.SceneObjects().FirstOrDefault(o => o.activeInHierarchy && o.name == name);
+		}
+
+		/// <summary>Runs one device command; false when the app has quit.</summary>
+		public static bool Execute(string line)
+		{
+			string[] a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (a.Length == 0 || a[0].StartsWith("#")) return true;
+			GameObject target;
+			switch (a[0])
+			{
+				case "tap": Tap(F(a[1]), F(a[2])); break;
+				case "drag": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? F(a[5]) : 0.2f); break;
+				case "hold": Hold(F(a[1]), F(a[2]), F(a[3])); break;
+				case "pinch": Pinch(F(a[1]), F(a[2]), F(a[3])); break;
+				case "shake": Shake(); break;
+				case "wait": Player.RunSeconds(F(a[1])); break;
+				case "click":
+					target = Named(a[1]);
+					if (target == null || target.GetComponent<Selectable>() == null) Console.WriteLine("[device] no control named " + a[1] + " on screen");
+					else EventSystem.Click(target);
+					Player.Frame();
+					break;
+				case "toggle":
+				case "slider":
+					target = Named(a[1]);
+					if (target == null) Console.WriteLine("[device] no control named " + a[1] + " on screen");
+					else if (a[0] == "toggle" && target.GetComponent<Toggle>() != null) target.GetComponent<Toggle>().isOn = a[2] == "on";
+					else if (a[0] == "slider" && target.GetComponent<Slider>() != null) target.GetComponent<Slider>().value = F(a[2]);
+					Player.Frame();
+					break;
+				case "send":
+					Player.UnitySendMessage(a[1], a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : "");
+					Player.Frame();
+					break;
+				case "album":
+					Prime31.EtceteraAndroid.Pick(string.Join(" ", a.Skip(1)));
+					Player.Frame();
+					break;
+				case "pause": Player.Pause(true); break;
+				case "resume":
+					Player.Pause(false);
+					Player.Frame();
+					break;
+				case "quit":
+					Player.Quit();
+					return false;
+				case "show": Console.Write(Show()); break;
+				default: Console.WriteLine("[device] unknown command: " + a[0]); break;
+			}
+			return true;
+		}
+
+		static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+
+		static string Describe(GameObject go)
+		{
+			Button button = go.GetComponent<Button>();
+			Toggle toggle = go.GetComponent<Toggle>();
+			Slider slider = go.GetComponent<Slider>();
+			Text text = go.GetComponent<Text>();
+			string off = go.GetComponent<Selectable>() != null && !go.GetComponent<Selectable>().interactable ? " (disabled)" : "";
+			if (button != null)
+			{
+				Text label = go.GetComponentInChildren<Text>();
+				return "button" + (label != null && label.text != "" ? " \"" + label.text + "\"" : "") + off;
+			}
+			if (toggle != null) return "toggle " + (toggle.isOn ? "on" : "off") + off;
+			if (slider != null) return "slider " + slider.value.ToString(inv) + off;
+			if (text != null && text.enabled)
+			{
+				if (go.GetComponentInParent<Button>() != null) return null;
+				return "text \"" + text.text.Replace("\n", "\\n") + "\"";
+			}
+			if (go.GetComponent<Graphic>() != null && go.GetComponent<Graphic>().enabled) return "image";
+			Renderer r = go.GetComponent<Renderer>();
+			if ((r != null && r.enabled) || go.GetComponent<Collider>() != null || go.GetComponent<Animator>() != null) return "object";
+			return null;
+		}
+
+		/// <summary>What the screen shows, one line an object: position in pixels from the bottom-left corner, path, content.</summary>
+		public static string Show()
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.AppendLine("== screen " + Screen.width + "x" + Screen.height + ", scene " + Player.LoadedScene + ", game time " + Player.GameTime.ToString("F1", inv) + " s");
+			Camera cam = Camera.main;
+			foreach (GameObject go in Player.SceneObjects())
+			{
+				if (!go.activeInHierarchy) continue;
+				string what = Describe(go);
+				if (what == null) continue;
+				Vector3 p;
+				if (go.transform is RectTransform) p = go.transform.position;
+				else if (cam != null) p = cam.WorldToScreenPoint(go.transform.position);
+				else continue;
+				if (!(go.transform is RectTransform) && (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)) continue;
+				sb.AppendLine(string.Format(inv, "({0,4:F0},{1,5:F0}) {2}: {3}", p.x, p.y, PathOf(go.transform), what));
+			}
+			return sb.ToString();
+		}
+	}
+}
