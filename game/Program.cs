@@ -1,6 +1,7 @@
 /*
- * The start: it plays the engine's part for the game. It brings up the web-service stand-in on
- * loopback, runs the player loop, and reads device commands from standard input (see README).
+ * The start: it plays the engine's part for the game. It registers the two scenes the game expects
+ * (Login first, then FishTank) and the item prefabs, brings up the web-service stand-in on loopback,
+ * runs the player loop, and reads device commands from standard input (see README).
  */
 using System;
 using System.Collections.Concurrent;
@@ -44,5 +45,9 @@ public static class Program
 	{
 		Player.Reset();
 		Standin.Trackers.WebServices.Start();
+		Player.RegisterScene("Login", LoginScene.Build);
+		Player.RegisterScene("FishTank", FishTankScene.Build);
+		Prefabs.Register();
+		Player.LoadScene("Login");
 	}
 }

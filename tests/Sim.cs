@@ -1,9 +1,13 @@
 /*
  * Test helper: a fresh device for each test (a new data folder, settings, the web-service
- * stand-in on loopback, an empty player loop) and a record of what the game printed.
+ * stand-in on loopback, the game started as a new process starts it) and a record of what the game
+ * printed. Restart quits the app and starts it again on the same data folder.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -29,6 +33,69 @@ public class Sim : IDisposable
 		Environment.SetEnvironmentVariable("FQ_PLATFORM", platform);
 		Environment.SetEnvironmentVariable("FQ_DEBUG", debug ? "1" : "0");
 		Console.SetOut(log);
+		NewProcess();
+	}
+
+	static readonly Dictionary<FieldInfo, object> firstValues = Snapshot();
+
+	/// <summary>The game's static fields as a new process has them (collections copied, so later changes to them don't count).</summary>
+	static Dictionary<FieldInfo, object> Snapshot()
+	{
+		Dictionary<FieldInfo, object> values = new Dictionary<FieldInfo, object>();
+		foreach (Type t in typeof(GameData).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+		{
+			RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral))
+			{
+				values[f] = Copy(f.GetValue(null));
+			}
+		}
+		return values;
+	}
+
+	static object Copy(object value)
+	{
+		if (value is IList && value.GetType().IsGenericType)
+		{
+			IList copy = (IList)Activator.CreateInstance(value.GetType());
+			foreach (object item in (IList)value) copy.Add(item);
+			return copy;
+		}
+		if (value is ICollection && value.GetType().IsGenericType)
+		{
+			return Activator.CreateInstance(value.GetType(), value);
+		}
+		return value;
+	}
+
+	/// <summary>The app quits and starts again on the same data folder.</summary>
+	public void Restart()
+	{
+		Player.Quit();
+		NewProcess();
+	}
+
+	/// <summary>The game's static state back to what a new process has, then the start.</summary>
+	static void NewProcess()
+	{
+		foreach (KeyValuePair<FieldInfo, object> v in firstValues)
+		{
+			object fresh = Copy(v.Value);
+			object live = v.Key.GetValue(null);
+			if (!v.Key.IsInitOnly) v.Key.SetValue(null, fresh);
+			else if (live is Array) continue;
+			else if (live is IDictionary)
+			{
+				((IDictionary)live).Clear();
+				foreach (DictionaryEntry e in (IDictionary)fresh) ((IDictionary)live).Add(e.Key, e.Value);
+			}
+			else if (live is IList)
+			{
+				((IList)live).Clear();
+				foreach (object item in (IList)fresh) ((IList)live).Add(item);
+			}
+			else if (live is ICollection) live.GetType().GetMethod("Clear").Invoke(live, null);
+		}
 		Program.Boot();
 	}
 

@@ -49,6 +49,32 @@ public class PlantData : Data
 }
 
 [System.Serializable]
+public class DecorativeData : Data
+{
+	public int id;
+	public float mPosX;
+	public float mPosY;
+	public float mPosZ;
+	public DateTime finishTime;
+
+	public DecorativeData (int id)
+	{
+		this.id = id;
+	}
+}
+
+[System.Serializable]
+public class SpecialData : Data
+{
+	public int id;
+
+	public SpecialData (int id)
+	{
+		this.id = id;
+	}
+}
+
+[System.Serializable]
 public class OnboardingData
 {
 	public GameState mCurrentState;

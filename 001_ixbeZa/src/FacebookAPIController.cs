@@ -343,7 +343,7 @@ public class FacebookAPIController : MonoBehaviour {
         return offset;
     }
 
-    IEnumerator waitForCustomObjectCreated(Action<bool> ready)
+    IEnumerator waitForCustomObjectCreated(System.Action<bool> ready)
     {
         while(!PlayerPrefs.HasKey("custom_object"))
         {

@@ -90,7 +90,7 @@ public class FishTankMenu : MonoBehaviour
 	        args.Add("name","hideMenu");
 	        args.Add("x",-panelSize);
 	        args.Add("time",0.5f);
-	        args.Add("onc omplete","EnableOpenCloseButton");
+	        args.Add("oncomplete","EnableOpenCloseButton");
 	        iTween.MoveBy(this.gameObject,args);
         }
         else

@@ -52,7 +52,7 @@ public class GameController : MonoBehaviour
 	{
 		LoadSettings ();
 
-		if (PlayerPrefs.HasKey ("frist_time")) {
+		if (PlayerPrefs.HasKey ("first_time")) {
 			DataManager.Instance.LoginParseUser (SystemInfo.deviceUniqueIdentifier, SystemInfo.deviceUniqueIdentifier);
 		} else {
 			DataManager.Instance.SingupParseUser (SystemInfo.deviceUniqueIdentifier, SystemInfo.deviceUniqueIdentifier);

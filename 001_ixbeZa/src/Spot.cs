@@ -40,7 +40,7 @@ public class Spot : MonoBehaviour {
         {
             Item item = other.gameObject.GetComponent<Item>();
             if (item == null) item = other.gameObject.GetComponentInParent<Item>();
-            if (item.category == Item.Category.CaveAndDecorations)
+            if (item.category == ItemCategory.Decoration)
             {
                 mIsInactive = true;
             }
@@ -55,7 +55,7 @@ public class Spot : MonoBehaviour {
             {
                 Item item = other.GetComponent<Item>();
                 if (item == null) item = other.GetComponentInParent<Item>();
-                if (item.category == Item.Category.CaveAndDecorations)
+                if (item.category == ItemCategory.Decoration)
                 {
                     mIsInactive = false;
                 }

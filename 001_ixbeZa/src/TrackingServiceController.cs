@@ -194,7 +194,7 @@ public class TrackingServiceController : SA_Singleton<TrackingServiceController>
         {
             localTimeFromString = DateTime.ParseExact(dateTimeString, healthAppDateTimeFormat, null);
         }
-        else if (TrackingServiceName == "Fitbit")
+        else if (TrackingServiceName == "FitBit")
         {
             localTimeFromString = DateTime.Parse(dateTimeString);
         }

@@ -179,9 +179,12 @@ namespace Standin
 				return "text \"" + text.text.Replace("\n", "\\n") + "\"";
 			}
 			if (go.GetComponent<Graphic>() != null && go.GetComponent<Graphic>().enabled) return "image";
-			Renderer r = go.GetComponent<Renderer>();
-			if ((r != null && r.enabled) || go.GetComponent<Collider>() != null || go.GetComponent<Animator>() != null) return "object";
-			return null;
+			if (go.transform is RectTransform) return null;
+			MonoBehaviour script = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().Assembly != typeof(MonoBehaviour).Assembly);
+			Renderer r = go.GetComponentsInChildren<Renderer>().FirstOrDefault(x => x.enabled);
+			if (script == null || r == null) return null;
+			Color c = r.sharedMaterial == null ? Color.white : r.sharedMaterial.color;
+			return script.GetType().Name + (c == Color.white ? "" : string.Format(inv, " colour ({0:F1}, {1:F1}, {2:F1})", c.r, c.g, c.b));
 		}
 
 		/// <summary>What the screen shows, one line an object: position in pixels from the bottom-left corner, path, content.</summary>
@@ -196,7 +199,7 @@ namespace Standin
 				string what = Describe(go);
 				if (what == null) continue;
 				Vector3 p;
-				if (go.transform is RectTransform) p = go.transform.position;
+				if (go.transform is RectTransform) p = ((RectTransform)go.transform).ScreenRect.center;
 				else if (cam != null) p = cam.WorldToScreenPoint(go.transform.position);
 				else continue;
 				if (!(go.transform is RectTransform) && (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)) continue;

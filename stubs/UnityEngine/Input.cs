@@ -50,12 +50,39 @@ namespace UnityEngine
 
 		public static void Enqueue(FrameState frame) { queued.Enqueue(frame); }
 
+		internal static void Clear()
+		{
+			queued.Clear();
+			current = new FrameState();
+		}
+
 		internal static void BeginFrame()
 		{
 			current = queued.Count > 0 ? queued.Dequeue() : new FrameState();
 			gyroscope.userAcceleration = current.userAcceleration;
 			if (current.touches.Count > 0) lastMouse = current.touches[0].position;
 			if (EventSystem.current != null && current.touches.Count > 0) EventSystem.current.Process(current.touches[0]);
+			if (current.touches.Count > 0 && current.touches[0].phase == TouchPhase.Began) SendMouseDown(current.touches[0].position);
+		}
+
+		/// <summary>OnMouseDown goes to the topmost GUI texture under the finger, else to the first collider the camera's ray hits.</summary>
+		static void SendMouseDown(Vector2 position)
+		{
+			GameObject target = null;
+			foreach (GUITexture g in Object.FindObjectsOfType<GUITexture>())
+			{
+				if (g.enabled && g.HitTest(position)) target = g.gameObject;
+			}
+			if (target == null && Camera.main != null)
+			{
+				RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(position), 1000f);
+				if (hits.Length > 0) target = hits[0].collider.gameObject;
+			}
+			if (target == null) return;
+			foreach (Component c in target.components.ToList())
+			{
+				if (c is MonoBehaviour && ((MonoBehaviour)c).enabled) Standin.Player.Send(c, "OnMouseDown", null);
+			}
 		}
 
 		internal static void EndFrame() { }

@@ -181,6 +181,8 @@ namespace UnityEngine
 
 		static HashSet<Tuple<Collider, Collider>> touching = new HashSet<Tuple<Collider, Collider>>();
 
+		internal static void Clear() { touching.Clear(); }
+
 		static IEnumerable<Collider> LiveColliders()
 		{
 			foreach (GameObject go in Player.SceneObjects())

@@ -76,6 +76,8 @@ namespace Standin
 			destroyQueue.Clear();
 			deferredAwake.Clear();
 			while (mainQueue.TryDequeue(out _)) { }
+			Input.Clear();
+			Physics.Clear();
 			FrameCount = 0;
 			GameTime = 0;
 			LoadedScene = "";

@@ -194,6 +194,14 @@ namespace UnityEngine
 				Vector3 p = position;
 				Vector3 s = lossyScale;
 				float w = sizeDelta.x * s.x, h = sizeDelta.y * s.y;
+				UI.Canvas canvas = GetComponentInParent<UI.Canvas>();
+				Camera cam = Camera.main;
+				if (canvas != null && canvas.renderMode == RenderMode.WorldSpace && cam != null)
+				{
+					Vector3 a = cam.WorldToScreenPoint(p - new Vector3(w / 2, h / 2, 0));
+					Vector3 b = cam.WorldToScreenPoint(p + new Vector3(w / 2, h / 2, 0));
+					return new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
+				}
 				return new Rect(p.x - w / 2, p.y - h / 2, w, h);
 			}
 		}

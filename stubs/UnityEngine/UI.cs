@@ -49,6 +49,11 @@ namespace UnityEngine.Events
 	}
 }
 
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+}
+
 namespace UnityEngine.UI
 {
 	using UnityEngine.Events;
@@ -151,9 +156,10 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>The root of a screen-space UI: it covers the whole screen.</summary>
+	/// <summary>The root of a UI: on the screen, or in the world (its elements then stand where the camera sees them).</summary>
 	public class Canvas : Behaviour
 	{
+		public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
 	}
 }
 
