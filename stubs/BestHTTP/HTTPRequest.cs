@@ -1,7 +1,7 @@
 /*
  * Stand-in for the BestHTTP library: HTTPRequest sends real HTTP through HttpClient (to the
  * loopback web-service stand-in, see Settings) with its headers and form fields, and its callback
- * runs on the main thread in the player loop. BestHTTP.JSON.Json decodes JSON text into
+ * runs on the main thread in the player loop, a few frames after the request, as over a network. BestHTTP.JSON.Json decodes JSON text into
  * dictionaries, lists, numbers (double), strings, booleans and null. The WebSocket and Socket.IO
  * types exist only for the library fragments' signatures.
  */
@@ -56,6 +56,7 @@ namespace BestHTTP
 			foreach (KeyValuePair<string, string> h in headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
 			if (fields.Count > 0) message.Content = new FormUrlEncodedContent(fields);
 			Player.BeginIO();
+			int sentFrame = Player.FrameCount;
 			Task.Run(async () =>
 			{
 				HTTPResponse response = null;
@@ -69,7 +70,7 @@ namespace BestHTTP
 					UnityEngine.Debug.LogWarning("HTTP request failed: " + e.GetBaseException().Message);
 				}
 				Response = response;
-				Player.Post(() => { if (callback != null) callback(this, response); });
+				Player.Deliver(() => { if (callback != null) callback(this, response); }, sentFrame);
 				Player.EndIO();
 			});
 			return this;

@@ -27,19 +27,25 @@ namespace Standin.Trackers
 		public void RequestGoogleFit(string listener)
 		{
 			connected = true;
-			Player.UnitySendMessage(listener, "LoginComplete", "");
+			Answer(listener, "LoginComplete", "");
 		}
 
 		public bool isGoogleFitConnected() { return connected; }
 
 		public void QueryFitnessDataHourly(string start, string end, string listener, string callback)
 		{
-			Player.UnitySendMessage(listener, callback, Reply(start, end));
+			Answer(listener, callback, Reply(start, end));
 		}
 
 		public void QueryFitnessDataDaily(string start, string end, string listener, string callback)
 		{
-			Player.UnitySendMessage(listener, callback, Reply(start, end));
+			Answer(listener, callback, Reply(start, end));
+		}
+
+		/// <summary>The plugin answers a few frames later, as a native call does.</summary>
+		static void Answer(string listener, string method, string argument)
+		{
+			Player.Deliver(() => Player.UnitySendMessage(listener, method, argument), Player.FrameCount);
 		}
 
 		static string Reply(string start, string end)

@@ -450,6 +450,19 @@ namespace Standin
 		/// <summary>Runs the action on the main thread at the start of the next frame.</summary>
 		public static void Post(Action action) { mainQueue.Enqueue(action); }
 
+		/// <summary>How many frames an answer over the network or from a native plugin takes to arrive.</summary>
+		public const int Latency = 3;
+
+		/// <summary>Runs the action on the main thread once the network's latency has passed since the given frame.</summary>
+		public static void Deliver(Action action, int sentFrame)
+		{
+			Post(() =>
+			{
+				if (FrameCount >= sentFrame + Latency) action();
+				else Deliver(action, sentFrame);
+			});
+		}
+
 		/// <summary>Marks network work in flight; a frame does not begin until it has finished.</summary>
 		public static void BeginIO() { Interlocked.Increment(ref pendingIO); }
 

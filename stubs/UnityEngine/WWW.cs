@@ -16,6 +16,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient();
 
 		volatile bool done;
+		readonly int sentFrame = Player.FrameCount;
 		byte[] data = new byte[0];
 		string failure;
 
@@ -53,11 +54,12 @@ namespace UnityEngine
 			}
 		}
 
-		public override bool keepWaiting { get { return !done; } }
+		public override bool keepWaiting { get { return !isDone; } }
 
-		public bool isDone { get { return done; } }
+		/// <summary>Done once the answer is in and the network's latency has passed.</summary>
+		public bool isDone { get { return done && Player.FrameCount >= sentFrame + Player.Latency; } }
 
-		public string error { get { return done ? failure : null; } }
+		public string error { get { return isDone ? failure : null; } }
 
 		public byte[] bytes { get { return data; } }
 
