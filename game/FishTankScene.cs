@@ -20,10 +20,10 @@ static class FishTankScene
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 
 		// Camera and tank
-		GameObject rig = Ui.Object("CameraRig", null, new Vector3(0, 0, -130));
+		GameObject rig = Ui.Object("CameraRig", null, new Vector3(0, 0, -110));
 		GameObject cameraObject = Ui.Object("Main Camera", rig.transform, Vector3.zero);
 		cameraObject.tag = "MainCamera";
-		cameraObject.AddComponent<Camera>().fieldOfView = 40;
+		cameraObject.AddComponent<Camera>().fieldOfView = 55;
 
 		GameObject tankReference = Ui.Object("TankReference", null, new Vector3(0, 0, 30));
 		tankReference.tag = "TankReference";
@@ -31,7 +31,7 @@ static class FishTankScene
 		GameObject floor = Ui.Object("Floor", null, FloorPosition);
 		floor.tag = "Floor";
 		Ui.Box(floor, new Vector3(120, 1, 120), false);
-		GameObject back = Ui.Object("DecorativeReference", null, new Vector3(0, 0, 100));
+		GameObject back = Ui.Object("DecorativeReference", null, new Vector3(0, 0, 85));
 		back.tag = "DecorativeReference";
 		Ui.Box(back, new Vector3(300, 300, 1), false);
 		GameObject ceiling = Ui.Object("Ceiling", null, new Vector3(0, 35, 50));
@@ -61,7 +61,7 @@ static class FishTankScene
 		float[] xs = { -22, -8, 8, 22 };
 		for (int i = 0; i < 12; i++)
 		{
-			spots.spots.Add(Prefabs.Spot("Spot" + i, spots.transform, new Vector3(xs[i % 4], -15 + 15 * (i / 4), 45 + 15 * (i % 2))));
+			spots.spots.Add(Prefabs.Spot("Spot" + i, spots.transform, new Vector3(xs[i % 4], i < 8 ? -15 + 20 * (i / 4) : 33, 45 + 15 * (i % 2))));
 		}
 		for (int i = 0; i < 4; i++)
 		{
@@ -76,7 +76,7 @@ static class FishTankScene
 		DirtyManager dirt = Ui.Object("DirtyManager", null, new Vector3(0, 0, -100)).AddComponent<DirtyManager>();
 		dirt.dirtyCamera = cameraObject.GetComponent<Camera>();
 		GameObject glass = Ui.Object("AlgaeGlass", dirt.transform, Vector3.zero);
-		glass.transform.localScale = new Vector3(13, 22, 0.1f);
+		glass.transform.localScale = new Vector3(6.5f, 11.5f, 0.1f);
 		Ui.Renderer(glass, Color.white);
 		Ui.Box(glass, Vector3.one, false);
 		MobilePaint paint = glass.AddComponent<MobilePaint>();
@@ -98,8 +98,8 @@ static class FishTankScene
 		CameraController cameraController = cameraObject.AddComponent<CameraController>();
 		SetPrivate(cameraController, "mCameraParent", rig.transform);
 		cameraController.referenceResolution = new Vector2(720, 1280);
-		cameraController.referenceFov = 40;
-		cameraController.pinchLimits = new Vector2(25, 50);
+		cameraController.referenceFov = 55;
+		cameraController.pinchLimits = new Vector2(40, 70);
 		cameraController.pinchSpeed = 0.05f;
 		cameraController.panSpeed = 0.05f;
 		cameraController.inertiaSpeed = 0.05f;

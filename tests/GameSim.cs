@@ -18,9 +18,34 @@ public class GameSim : Sim
 
 	public string Screen { get { return Device.Show(); } }
 
+	/// <summary>Where the object is on the screen.</summary>
+	public static Vector3 OnScreen(GameObject go)
+	{
+		return go.transform is RectTransform ? go.transform.position : Camera.main.WorldToScreenPoint(go.transform.position);
+	}
+
+	public void Tap(GameObject go)
+	{
+		Vector3 p = OnScreen(go);
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y));
+	}
+
+	/// <summary>A finger drags from one object to another over the given time, and stays there a while.</summary>
+	public void Drag(GameObject from, GameObject to, float seconds, float hold = 0)
+	{
+		Vector3 a = OnScreen(from), b = OnScreen(to);
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} {4} {5}", a.x, a.y, b.x, b.y, seconds, hold));
+	}
+
 	/// <summary>Starts the game and picks the test-steps tracker, which brings the tank.</summary>
 	public void StartInTank()
 	{
 		Do("wait 1", "click TestStepsButton", "wait 3");
+	}
+
+	/// <summary>The new player's walk-through: allow, swipe the menu open, tap challenges.</summary>
+	public void FinishOnboarding()
+	{
+		Do("click AllowNotifications", "drag 45 640 300 640", "wait 1", "click ChallengesButton", "wait 1");
 	}
 }

@@ -23,14 +23,12 @@ public class EditIemsPanel : MonoBehaviour
 
 	public static EditIemsPanel Instance
 	{
-		get
-		{
-			if (instance == null)
-			{
-				instance = FindObjectOfType<EditIemsPanel>();
-			}
-			return instance;
-		}
+		get { return instance; }
+	}
+
+	void Awake()
+	{
+		instance = this;
 	}
 
 	public void SetStoreState(StoreItemCategory category)

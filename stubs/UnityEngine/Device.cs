@@ -43,8 +43,8 @@ namespace Standin
 			Play();
 		}
 
-		/// <summary>The finger goes down, waits a frame, moves to the end over the given time, and lifts.</summary>
-		public static void Drag(Vector2 from, Vector2 to, float seconds)
+		/// <summary>The finger goes down, waits a frame, moves to the end over the given time, stays there a while, and lifts.</summary>
+		public static void Drag(Vector2 from, Vector2 to, float seconds, float holdSeconds)
 		{
 			int steps = Math.Max(2, (int)Math.Round(seconds / Player.FrameTime));
 			Input.Enqueue(Finger(from, Vector2.zero, TouchPhase.Began));
@@ -56,6 +56,7 @@ namespace Standin
 				Input.Enqueue(Finger(p, p - last, TouchPhase.Moved));
 				last = p;
 			}
+			for (int i = 0; i < (int)Math.Round(holdSeconds / Player.FrameTime); i++) Input.Enqueue(Finger(to, Vector2.zero, TouchPhase.Stationary));
 			Input.Enqueue(Finger(to, Vector2.zero, TouchPhase.Ended));
 			Play();
 		}
@@ -113,7 +114,7 @@ namespace Standin
 			switch (a[0])
 			{
 				case "tap": Tap(F(a[1]), F(a[2])); break;
-				case "drag": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? F(a[5]) : 0.2f); break;
+				case "drag": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? F(a[5]) : 0.2f, a.Length > 6 ? F(a[6]) : 0f); break;
 				case "hold": Hold(F(a[1]), F(a[2]), F(a[3])); break;
 				case "pinch": Pinch(F(a[1]), F(a[2]), F(a[3])); break;
 				case "shake": Shake(); break;
@@ -184,7 +185,9 @@ namespace Standin
 			Renderer r = go.GetComponentsInChildren<Renderer>().FirstOrDefault(x => x.enabled);
 			if (script == null || r == null) return null;
 			Color c = r.sharedMaterial == null ? Color.white : r.sharedMaterial.color;
-			return script.GetType().Name + (c == Color.white ? "" : string.Format(inv, " colour ({0:F1}, {1:F1}, {2:F1})", c.r, c.g, c.b));
+			Animator animator = go.GetComponent<Animator>();
+			string playing = animator == null ? "" : " playing " + animator.GetCurrentAnimatorStateInfo(0).stateName;
+			return script.GetType().Name + (c == Color.white ? "" : string.Format(inv, " colour ({0:F1}, {1:F1}, {2:F1})", c.r, c.g, c.b)) + playing;
 		}
 
 		/// <summary>What the screen shows, one line an object: position in pixels from the bottom-left corner, path, content.</summary>

@@ -52,7 +52,7 @@ namespace UnityEngine
 				tMin = Math.Max(tMin, Math.Min(t1, t2));
 				tMax = Math.Min(tMax, Math.Max(t1, t2));
 			}
-			if (tMax < tMin || tMax < 0) return false;
+			if (tMax < tMin || tMax < -1e-3f) return false;
 			float along = Math.Max(tMin, 0);
 			distance = (t.TransformPoint(origin + dir * along + center) - ray.origin).magnitude;
 			return true;
