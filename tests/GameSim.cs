@@ -43,6 +43,12 @@ public class GameSim : Sim
 		Do("wait 1", "click TestStepsButton", "wait 3");
 	}
 
+	/// <summary>From the plain tank: opens the side menu, the store and a category, and buys the item after the confirmation.</summary>
+	public void Buy(string category, string item)
+	{
+		Do("click MenuButton", "wait 1", "click StoreButton", "click Category" + category, "click " + item, "click Yes", "wait 0.5");
+	}
+
 	/// <summary>The new player's walk-through: allow, swipe the menu open, tap challenges.</summary>
 	public void FinishOnboarding()
 	{

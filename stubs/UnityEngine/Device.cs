@@ -120,17 +120,18 @@ namespace Standin
 				case "shake": Shake(); break;
 				case "wait": Player.RunSeconds(F(a[1])); break;
 				case "click":
-					target = Named(a[1]);
-					if (target == null || target.GetComponent<Selectable>() == null) Console.WriteLine("[device] no control named " + a[1] + " on screen");
+					target = Named(string.Join(" ", a.Skip(1)));
+					if (target == null || target.GetComponent<Selectable>() == null) Console.WriteLine("[device] no control named " + string.Join(" ", a.Skip(1)) + " on screen");
 					else EventSystem.Click(target);
 					Player.Frame();
 					break;
 				case "toggle":
 				case "slider":
-					target = Named(a[1]);
-					if (target == null) Console.WriteLine("[device] no control named " + a[1] + " on screen");
-					else if (a[0] == "toggle" && target.GetComponent<Toggle>() != null) target.GetComponent<Toggle>().isOn = a[2] == "on";
-					else if (a[0] == "slider" && target.GetComponent<Slider>() != null) target.GetComponent<Slider>().value = F(a[2]);
+					string control = string.Join(" ", a.Skip(1).Take(a.Length - 2));
+					target = Named(control);
+					if (target == null) Console.WriteLine("[device] no control named " + control + " on screen");
+					else if (a[0] == "toggle" && target.GetComponent<Toggle>() != null) target.GetComponent<Toggle>().isOn = a[a.Length - 1] == "on";
+					else if (a[0] == "slider" && target.GetComponent<Slider>() != null) target.GetComponent<Slider>().value = F(a[a.Length - 1]);
 					Player.Frame();
 					break;
 				case "send":
@@ -169,8 +170,8 @@ namespace Standin
 			string off = go.GetComponent<Selectable>() != null && !go.GetComponent<Selectable>().interactable ? " (disabled)" : "";
 			if (button != null)
 			{
-				Text label = go.GetComponentInChildren<Text>();
-				return "button" + (label != null && label.text != "" ? " \"" + label.text + "\"" : "") + off;
+				string labels = string.Join(" | ", go.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text != "").Select(t => t.text.Replace("\n", "\\n")));
+				return "button" + (labels != "" ? " \"" + labels + "\"" : "") + off;
 			}
 			if (toggle != null) return "toggle " + (toggle.isOn ? "on" : "off") + off;
 			if (slider != null) return "slider " + slider.value.ToString(inv) + off;
