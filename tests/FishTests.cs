@@ -86,8 +86,10 @@ public class FishTests
 			SaveLoad.gameData.tankData.mLastTimeCleaned = DateTime.Now;
 			Tank.Instance.SetDirty();
 			Assert.Equal(FishStates.Hungry, TheFish().mainState);
-			sim.Drag(GameObject.Find("FoodButton"), TheFish().gameObject, 0.3f, 3);
-			Assert.True(SaveLoad.gameData.foodAmount < 4);
+			SaveLoad.gameData.foodAmount = 12;
+			Vector3 fish = GameSim.OnScreen(TheFish().gameObject);
+			sim.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag 110 80 {0} {1} 0.3 5", fish.x, fish.y + 150));
+			Assert.True(SaveLoad.gameData.foodAmount < 12);
 			sim.Do("wait 15");
 			Assert.Equal(FishStates.Happy, TheFish().mainState);
 			Assert.True(SaveLoad.gameData.fishes[0].mLastFullyFed > DateTime.Now.AddHours(-2));

@@ -17,7 +17,7 @@ public class StepsTests
 			sim.Steps((0, 4500), (1, 8000), (2, 6000), (5, 3000), (20, 5000));
 			sim.Do("wait 1", "click JawboneButton", "wait 0.5");
 			sim.Do("send MainThreadProcessQueue OpenURL " + sim.AppLink(), "wait 5");
-			Assert.Contains("MoneyLabel: text \"150\"", sim.Screen);
+			Assert.Contains("MoneyLabel: text \"85\"", sim.Screen);
 			Assert.Equal(5300, SaveLoad.gameData.averageSteps);
 			Assert.Equal(4500, SaveLoad.gameData.GetLastRecord().mSteps);
 		}

@@ -56,7 +56,7 @@ namespace BestHTTP
 			foreach (KeyValuePair<string, string> h in headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
 			if (fields.Count > 0) message.Content = new FormUrlEncodedContent(fields);
 			Player.BeginIO();
-			int sentFrame = Player.FrameCount;
+			Player.Answer answer = Player.Expect();
 			Task.Run(async () =>
 			{
 				HTTPResponse response = null;
@@ -70,7 +70,7 @@ namespace BestHTTP
 					UnityEngine.Debug.LogWarning("HTTP request failed: " + e.GetBaseException().Message);
 				}
 				Response = response;
-				Player.Deliver(() => { if (callback != null) callback(this, response); }, sentFrame);
+				Player.Arrive(answer, () => { if (callback != null) callback(this, response); });
 				Player.EndIO();
 			});
 			return this;

@@ -45,7 +45,7 @@ namespace Standin.Trackers
 		/// <summary>The plugin answers a few frames later, as a native call does.</summary>
 		static void Answer(string listener, string method, string argument)
 		{
-			Player.Deliver(() => Player.UnitySendMessage(listener, method, argument), Player.FrameCount);
+			Player.Arrive(Player.Expect(), () => Player.UnitySendMessage(listener, method, argument));
 		}
 
 		static string Reply(string start, string end)

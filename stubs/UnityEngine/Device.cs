@@ -173,14 +173,20 @@ namespace Standin
 				string labels = string.Join(" | ", go.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text != "").Select(t => t.text.Replace("\n", "\\n")));
 				return "button" + (labels != "" ? " \"" + labels + "\"" : "") + off;
 			}
-			if (toggle != null) return "toggle " + (toggle.isOn ? "on" : "off") + off;
+			if (toggle != null)
+			{
+				Text label = go.GetComponentInChildren<Text>();
+				return "toggle" + (label != null && label.text != "" ? " \"" + label.text + "\"" : "") + " " + (toggle.isOn ? "on" : "off") + off;
+			}
 			if (slider != null) return "slider " + slider.value.ToString(inv) + off;
 			if (text != null && text.enabled)
 			{
-				if (go.GetComponentInParent<Button>() != null) return null;
+				if (go.GetComponentInParent<Selectable>() != null) return null;
 				return "text \"" + text.text.Replace("\n", "\\n") + "\"";
 			}
 			if (go.GetComponent<Graphic>() != null && go.GetComponent<Graphic>().enabled) return "image";
+			GUITexture picture = go.GetComponent<GUITexture>();
+			if (picture != null && picture.enabled) return string.Format(inv, "picture colour ({0:F1}, {1:F1}, {2:F1}, {3:F1})", picture.color.r, picture.color.g, picture.color.b, picture.color.a);
 			if (go.transform is RectTransform) return null;
 			MonoBehaviour script = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().Assembly != typeof(MonoBehaviour).Assembly);
 			Renderer r = go.GetComponentsInChildren<Renderer>().FirstOrDefault(x => x.enabled);
@@ -204,9 +210,10 @@ namespace Standin
 				if (what == null) continue;
 				Vector3 p;
 				if (go.transform is RectTransform) p = ((RectTransform)go.transform).ScreenRect.center;
+				else if (go.GetComponent<GUITexture>() != null) p = new Vector3(go.transform.position.x * Screen.width, go.transform.position.y * Screen.height, 1);
 				else if (cam != null) p = cam.WorldToScreenPoint(go.transform.position);
 				else continue;
-				if (!(go.transform is RectTransform) && (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)) continue;
+				if (!(go.transform is RectTransform) && go.GetComponent<GUITexture>() == null && (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)) continue;
 				sb.AppendLine(string.Format(inv, "({0,4:F0},{1,5:F0}) {2}: {3}", p.x, p.y, PathOf(go.transform), what));
 			}
 			return sb.ToString();

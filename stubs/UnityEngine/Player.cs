@@ -76,6 +76,7 @@ namespace Standin
 			destroyQueue.Clear();
 			deferredAwake.Clear();
 			while (mainQueue.TryDequeue(out _)) { }
+			lock (answers) answers.Clear();
 			Input.Clear();
 			Physics.Clear();
 			FrameCount = 0;
@@ -453,14 +454,40 @@ namespace Standin
 		/// <summary>How many frames an answer over the network or from a native plugin takes to arrive.</summary>
 		public const int Latency = 3;
 
-		/// <summary>Runs the action on the main thread once the network's latency has passed since the given frame.</summary>
-		public static void Deliver(Action action, int sentFrame)
+		/// <summary>An answer on its way; answers arrive in the order they were asked for.</summary>
+		public sealed class Answer
 		{
-			Post(() =>
+			internal int sentFrame;
+			internal volatile Action action;
+		}
+
+		static readonly List<Answer> answers = new List<Answer>();
+
+		/// <summary>Reserves the place of an answer asked for now.</summary>
+		public static Answer Expect()
+		{
+			Answer a = new Answer { sentFrame = FrameCount };
+			lock (answers) answers.Add(a);
+			return a;
+		}
+
+		/// <summary>The answer is in; it runs on the main thread once the latency has passed and the earlier answers have run.</summary>
+		public static void Arrive(Answer answer, Action action) { answer.action = action; }
+
+		static void DeliverAnswers()
+		{
+			while (true)
 			{
-				if (FrameCount >= sentFrame + Latency) action();
-				else Deliver(action, sentFrame);
-			});
+				Answer next;
+				lock (answers)
+				{
+					if (answers.Count == 0 || answers[0].action == null || FrameCount < answers[0].sentFrame + Latency) return;
+					next = answers[0];
+					answers.RemoveAt(0);
+				}
+				try { next.action(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 		}
 
 		/// <summary>Marks network work in flight; a frame does not begin until it has finished.</summary>
@@ -523,6 +550,7 @@ namespace Standin
 			GameTime = FrameCount * FrameTime;
 			Input.BeginFrame();
 			DrainMainQueue();
+			DeliverAnswers();
 			Physics.Step(FrameTime);
 			foreach (Behaviour b in ActiveBehaviours())
 			{
