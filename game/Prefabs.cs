@@ -193,7 +193,7 @@ static class Prefabs
 		return root;
 	}
 
-	static T Special<T>(int id, Color color) where T : Special
+	static T Special<T>(int id, Color color) where T : Decorative
 	{
 		return Placeable<T>(id, ItemCategory.Special, color, new Vector3(6, 5, 6));
 	}
@@ -217,16 +217,17 @@ static class Prefabs
 		return go.AddComponent<GFXTimer>();
 	}
 
+	/// <summary>The chest's bubbles come first, as the Decorative that is moved and placed; the chest's own script follows.</summary>
 	static GameObject TreasureChest()
 	{
-		TreasureChest chest = Special<TreasureChest>(25, new Color(0.7f, 0.5f, 0.1f));
-		Chest bubbles = chest.gameObject.AddComponent<Chest>();
-		bubbles.id = 25;
-		bubbles.category = ItemCategory.Special;
-		bubbles.renderer = chest.renderer;
-		bubbles.hiddenSpots = new List<Spot>();
-		bubbles.plantSpots = new List<Spot>();
-		bubbles.bubbleParticle = Bubbles(chest.transform);
+		Chest bubbles = Special<Chest>(25, new Color(0.7f, 0.5f, 0.1f));
+		bubbles.bubbleParticle = Bubbles(bubbles.transform);
+		TreasureChest chest = bubbles.gameObject.AddComponent<TreasureChest>();
+		chest.id = 25;
+		chest.category = ItemCategory.Special;
+		chest.renderer = bubbles.renderer;
+		chest.hiddenSpots = new List<Spot>();
+		chest.plantSpots = new List<Spot>();
 		chest.gameObject.AddComponent<Animator>().runtimeAnimatorController = chestAnimations;
 		chest.gfx = Timer(chest.transform);
 		chest.coinReward = Effect("CoinReward", 1f, true);

@@ -49,6 +49,13 @@ public class GameSim : Sim
 		Do("click MenuButton", "wait 1", "click StoreButton", "click Category" + category, "click " + item, "click Yes", "wait 0.5");
 	}
 
+	/// <summary>Holds a bought item, then drags it to a point of the screen and lets go.</summary>
+	public void DragTo(Component item, float x, float y)
+	{
+		Vector3 p = OnScreen(item.gameObject);
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 2", p.x, p.y, x, y));
+	}
+
 	/// <summary>The new player's walk-through: allow, swipe the menu open, tap challenges.</summary>
 	public void FinishOnboarding()
 	{

@@ -20,13 +20,6 @@ public class StoreTests
 
 	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
-	/// <summary>Holds the item, then drags it to a point of the screen.</summary>
-	static void DragTo(GameSim sim, Component item, float x, float y)
-	{
-		Vector3 p = GameSim.OnScreen(item.gameObject);
-		sim.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 2", p.x, p.y, x, y));
-	}
-
 	[Fact]
 	public void TheStoreSellsEachKindOfItem()
 	{
@@ -41,7 +34,7 @@ public class StoreTests
 			Assert.True(data.plants.Single().mSpotId >= 0);
 			sim.Do("click EditDone");
 			sim.Buy("Specials", "Treasure Chest");
-			Assert.True(Find<TreasureChest>().IsFirstTime);
+			Assert.True(Find<Chest>().IsFirstTime);
 			sim.Do("click EditDone");
 			sim.Buy("Supplies", "Filter");
 			Assert.True(data.decorativeItems.Single(d => d.id == 30).finishTime > DateTime.Now.AddHours(23));
@@ -86,7 +79,7 @@ public class StoreTests
 		{
 			sim.Buy("Decorations", "Castle");
 			Decorative castle = Find<Decorative>();
-			DragTo(sim, castle, 250, 350);
+			sim.DragTo(castle, 250, 350);
 			DecorativeData saved = SaveLoad.gameData.decorativeItems.Single();
 			Assert.Equal(-29.5f, saved.mPosY, 1);
 			sim.Do("click EditDone");
@@ -112,14 +105,14 @@ public class StoreTests
 		using (GameSim sim = RichTank())
 		{
 			sim.Buy("Decorations", "Castle");
-			DragTo(sim, Find<Decorative>(), 250, 350);
+			sim.DragTo(Find<Decorative>(), 250, 350);
 			sim.Do("click EditDone");
 			sim.Buy("Decorations", "Coral");
 			Decorative coral = UnityEngine.Object.FindObjectsOfType<Decorative>().Single(d => d.id == 18);
-			DragTo(sim, coral, 250, 350);
+			sim.DragTo(coral, 250, 350);
 			Assert.Single(SaveLoad.gameData.decorativeItems);
 			Assert.Contains("colour (1.0, 0.0, 0.0)", sim.Screen);
-			DragTo(sim, coral, 480, 350);
+			sim.DragTo(coral, 480, 350);
 			Assert.Equal(2, SaveLoad.gameData.decorativeItems.Count);
 		}
 	}
