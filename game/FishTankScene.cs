@@ -313,6 +313,7 @@ static class FishTankScene
 		hookup = hookupObject.AddComponent<FriendsHookupController>();
 		hookup.friendsHookupPanel = Ui.Panel(hookupObject.transform, "HookupPanel", 0, 0, 640, 1000);
 		hookup.friendsItemContainer = Ui.Rect(hookup.friendsHookupPanel.transform, "HookupItems", 0, 100, 600, 600);
+		hookup.friendsItemContainer.AddComponent<VerticalLayoutGroup>();
 		hookup.friendsHookupUiElement = element;
 		Ui.Button(hookup.friendsHookupPanel.transform, "SendHookups", -130, -420, 220, 80, "Send", hookup.UpdateHookupFriends);
 		Ui.Button(hookup.friendsHookupPanel.transform, "CloseHookups", 130, -420, 220, 80, "Close", hookup.DeactivatePanel);
@@ -322,6 +323,7 @@ static class FishTankScene
 		list = listObject.AddComponent<FriendListController>();
 		list.friendsListPanel = Ui.Panel(listObject.transform, "FriendListPanel", 0, 0, 640, 1000);
 		list.friendsItemContainer = Ui.Rect(list.friendsListPanel.transform, "FriendListItems", 0, 100, 600, 600);
+		list.friendsItemContainer.AddComponent<VerticalLayoutGroup>();
 		list.friendsHookupUiElement = element;
 		Ui.Button(list.friendsListPanel.transform, "CloseFriendList", 0, -420, 220, 80, "Close", list.DeactivatePanel);
 		list.friendsListPanel.SetActive(false);

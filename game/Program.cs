@@ -29,7 +29,6 @@ public static class Program
 			}
 			else if (commands.IsCompleted)
 			{
-				Device.Execute("quit");
 				break;
 			}
 			else
@@ -37,6 +36,7 @@ public static class Program
 				Player.Frame();
 			}
 		}
+		Player.Quit();
 		return 0;
 	}
 

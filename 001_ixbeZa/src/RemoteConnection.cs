@@ -36,7 +36,7 @@ public class RemoteConnection : Connection
     void OnApplicationQuit()
     {
         SaveUserData();
-        actions.Clear();
+        while (actions.Count > 0) actions.Dequeue()();
         actions = null;
     }
 
@@ -889,13 +889,13 @@ public class RemoteConnection : Connection
                 {
                     var socialData = result.Result.ToList();
 
-                    if (socialData.Count > 1)
+                    if (socialData.Count > 0)
                     {
                         var dict = socialData[0].Get<Dictionary<string, object>>("hookupFriends").ToDictionary(k => k.Key, k => k.Value.ToString());
 
                         dict.Remove(SaveLoad.socialData.facebookID);
 
-                        socialData[1]["hookupFriends"] = dict;
+                        socialData[0]["hookupFriends"] = dict;
 
                         socialData.SaveAllAsync().ContinueWith(x =>
                         {

@@ -34,6 +34,8 @@ public static class SaveLoad
 
 	public static void SaveSocialData ()
 	{
+		socialData.totalSteps = gameData.totalSteps;
+		socialData.money = gameData.GetMoney ();
 		BinaryFormatter bf = new BinaryFormatter ();
 		FileStream file = File.Create (Application.persistentDataPath + "/saveSocialData.gd");
 		

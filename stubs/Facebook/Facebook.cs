@@ -6,6 +6,7 @@
  *    "friends": [{"id": "...", "name": "...", "picture": "url", "installed": true}],
  *    "apprequests": [{"id": "...", "from": {"id": "...", "name": "..."}, "message": "...", "data": "Hookup"}]}
  * Deleting an app request removes it from the file. A missing file means no account on the device.
+ * The session stays in the data folder (facebook-session.json) until the app's data is wiped.
  * Callbacks come on the next frame.
  */
 using System;
@@ -58,31 +59,36 @@ namespace Facebook.Unity
 		public string TokenString { get; private set; }
 		public DateTime ExpirationTime { get; private set; }
 
-		static AccessToken current;
-		static string currentFolder;
+		static string SessionFile { get { return Path.Combine(Settings.DataFolder, "facebook-session.json"); } }
 
-		/// <summary>The signed-in user's token (while the data folder stays the same).</summary>
+		/// <summary>The signed-in user's token, kept in the app's data folder as the SDK keeps it.</summary>
 		public static AccessToken CurrentAccessToken
 		{
-			get { return currentFolder == Settings.DataFolder ? current : null; }
+			get
+			{
+				if (!File.Exists(SessionFile)) return null;
+				JsonNode session = JsonNode.Parse(File.ReadAllText(SessionFile));
+				return new AccessToken((string)session["user"], (string)session["token"], DateTime.Parse((string)session["expires"]));
+			}
 			internal set
 			{
-				current = value;
-				currentFolder = Settings.DataFolder;
+				File.WriteAllText(SessionFile, new JsonObject { ["user"] = value.UserId, ["token"] = value.TokenString, ["expires"] = value.ExpirationTime.ToString("o") }.ToJsonString());
 			}
 		}
 
-		internal AccessToken(string userId)
+		internal AccessToken(string userId) : this(userId, Guid.NewGuid().ToString("N"), DateTime.Now.AddDays(60)) { }
+
+		AccessToken(string userId, string token, DateTime expires)
 		{
 			UserId = userId;
-			TokenString = Guid.NewGuid().ToString("N");
-			ExpirationTime = DateTime.Now.AddDays(60);
+			TokenString = token;
+			ExpirationTime = expires;
 		}
 	}
 
 	public static class FB
 	{
-		static bool initialized;
+		internal static bool initialized;
 
 		static JsonObject Account()
 		{

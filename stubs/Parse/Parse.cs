@@ -37,9 +37,17 @@ namespace Parse
 	/// <summary>The backend's tables, read from and written to the data folder's parse.json.</summary>
 	static class Store
 	{
+		/// <summary>Held while the file is read or written, since callbacks may run on other threads.</summary>
+		public static readonly object Gate = new object();
+
 		static string FilePath { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "parse.json"); } }
 
 		public static Dictionary<string, object> Load()
+		{
+			lock (Gate) return LoadFile();
+		}
+
+		static Dictionary<string, object> LoadFile()
 		{
 			if (File.Exists(FilePath)) return (Dictionary<string, object>)Codec.Decode(JsonDocument.Parse(File.ReadAllText(FilePath)).RootElement);
 			Dictionary<string, object> db = new Dictionary<string, object>();
@@ -66,7 +74,7 @@ namespace Parse
 
 		public static void Save(Dictionary<string, object> db)
 		{
-			File.WriteAllText(FilePath, JsonSerializer.Serialize(Codec.Encode(db), new JsonSerializerOptions { WriteIndented = true }));
+			lock (Gate) File.WriteAllText(FilePath, JsonSerializer.Serialize(Codec.Encode(db), new JsonSerializerOptions { WriteIndented = true }));
 		}
 
 		public static List<object> Rows(Dictionary<string, object> db, string className)
@@ -89,6 +97,11 @@ namespace Parse
 
 		/// <summary>Writes the object's fields over its stored row, making the row when it is new.</summary>
 		public static void Put(ParseObject o)
+		{
+			lock (Gate) PutLocked(o);
+		}
+
+		static void PutLocked(ParseObject o)
 		{
 			Dictionary<string, object> db = Load();
 			Dictionary<string, object> row = o.ObjectId == null ? null : Find(db, o.ClassName, o.ObjectId);

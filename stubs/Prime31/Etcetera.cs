@@ -21,7 +21,7 @@ namespace Prime31
 
 	public static class EtceteraAndroid
 	{
-		static bool choosing;
+		internal static bool choosing;
 
 		/// <summary>Opens the album chooser; the picked image is saved under the given name by the real plugin.</summary>
 		public static void promptForPictureFromAlbum(string name)

@@ -11,7 +11,7 @@ using UnityEngine;
 
 public static class AdBuddizBinding
 {
-	static bool videoFetched;
+	internal static bool videoFetched;
 
 	public static void SetAndroidPublisherKey(string key) { Debug.Log("[ads] Android publisher key set"); }
 

@@ -21,7 +21,7 @@ namespace Standin.Trackers
 		}
 
 		static readonly GoogleFitActivity activity = new GoogleFitActivity();
-		bool connected;
+		internal static bool connected;
 
 		/// <summary>The user grants access to Google Fit; the listener hears LoginComplete.</summary>
 		public void RequestGoogleFit(string listener)

@@ -107,6 +107,9 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A new process reads the file again.</summary>
+		internal static void Forget() { values = null; }
+
 		static void Set(string key, object value)
 		{
 			Values[key] = JsonSerializer.SerializeToElement(value);

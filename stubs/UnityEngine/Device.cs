@@ -108,6 +108,13 @@ namespace Standin
 		/// <summary>Runs one device command; false when the app has quit.</summary>
 		public static bool Execute(string line)
 		{
+			bool running = true;
+			Player.OnMainThread(() => running = Run(line));
+			return running;
+		}
+
+		static bool Run(string line)
+		{
 			string[] a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (a.Length == 0 || a[0].StartsWith("#")) return true;
 			GameObject target;
@@ -142,13 +149,12 @@ namespace Standin
 					Prime31.EtceteraAndroid.Pick(string.Join(" ", a.Skip(1)));
 					Player.Frame();
 					break;
-				case "pause": Player.Pause(true); break;
+				case "pause": Player.Broadcast("OnApplicationPause", true); break;
 				case "resume":
-					Player.Pause(false);
+					Player.Broadcast("OnApplicationPause", false);
 					Player.Frame();
 					break;
 				case "quit":
-					Player.Quit();
 					return false;
 				case "show": Console.Write(Show()); break;
 				default: Console.WriteLine("[device] unknown command: " + a[0]); break;

@@ -43,8 +43,6 @@ namespace Standin
 		public static int FrameCount { get; private set; }
 		public static float GameTime { get; private set; }
 		public static string LoadedScene { get; private set; } = "";
-		public static bool Paused { get; private set; }
-		public static bool QuitRequested { get; private set; }
 
 		/// <summary>Objects the frame must update, in the order they were made.</summary>
 		internal static List<GameObject> SceneObjects() { return objects.Where(o => !o.destroyed).ToList(); }
@@ -79,12 +77,15 @@ namespace Standin
 			lock (answers) answers.Clear();
 			Input.Clear();
 			Physics.Clear();
+			PlayerPrefs.Forget();
+			Facebook.Unity.FB.initialized = false;
+			Prime31.EtceteraAndroid.choosing = false;
+			AdBuddizBinding.videoFetched = false;
+			Trackers.GoogleFitActivity.connected = false;
 			FrameCount = 0;
 			GameTime = 0;
 			LoadedScene = "";
 			pendingScene = null;
-			Paused = false;
-			QuitRequested = false;
 			mainThread = Thread.CurrentThread;
 		}
 
@@ -320,16 +321,21 @@ namespace Standin
 			}
 		}
 
-		public static void Pause(bool paused)
-		{
-			Paused = paused;
-			Broadcast("OnApplicationPause", paused);
-		}
-
+		/// <summary>The app quits: the scripts hear it, and the callbacks already in flight finish before the process ends.</summary>
 		public static void Quit()
 		{
-			QuitRequested = true;
-			Broadcast("OnApplicationQuit", null);
+			OnMainThread(() => Broadcast("OnApplicationQuit", null));
+			for (int i = 0; i < 10 && !mainQueue.IsEmpty; i++) OnMainThread(DrainMainQueue);
+		}
+
+		/// <summary>Runs the action as part of the player loop, so the tasks it continues come back to the main thread.</summary>
+		public static void OnMainThread(Action action)
+		{
+			mainThread = Thread.CurrentThread;
+			Task task = new Task(action);
+			frameTask = task;
+			task.RunSynchronously(scheduler);
+			if (task.IsFaulted) Debug.LogException(task.Exception.InnerException);
 		}
 
 		// ---------------------------------------------------------------- coroutines and Invoke
@@ -527,14 +533,7 @@ namespace Standin
 		// ---------------------------------------------------------------- the frame
 
 		/// <summary>One frame of the player loop, after which game time has moved on by FrameTime.</summary>
-		public static void Frame()
-		{
-			mainThread = Thread.CurrentThread;
-			Task frame = new Task(RunFrame);
-			frameTask = frame;
-			frame.RunSynchronously(scheduler);
-			if (frame.IsFaulted) Debug.LogException(frame.Exception.InnerException);
-		}
+		public static void Frame() { OnMainThread(RunFrame); }
 
 		public static void RunFrames(int count)
 		{

@@ -156,6 +156,25 @@ namespace UnityEngine.UI
 		}
 	}
 
+	/// <summary>Lays its active children out from its top edge downward, each as tall as it is.</summary>
+	public class VerticalLayoutGroup : MonoBehaviour
+	{
+		public float spacing;
+
+		void LateUpdate()
+		{
+			RectTransform box = transform as RectTransform;
+			float y = box.sizeDelta.y / 2;
+			foreach (Transform child in transform)
+			{
+				RectTransform rt = child as RectTransform;
+				if (rt == null || !child.gameObject.activeSelf) continue;
+				rt.anchoredPosition = new Vector2(0, y - rt.sizeDelta.y / 2);
+				y -= rt.sizeDelta.y + spacing;
+			}
+		}
+	}
+
 	/// <summary>The root of a UI: on the screen, or in the world (its elements then stand where the camera sees them).</summary>
 	public class Canvas : Behaviour
 	{
