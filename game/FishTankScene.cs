@@ -101,8 +101,8 @@ static class FishTankScene
 		cameraController.referenceFov = 55;
 		cameraController.pinchLimits = new Vector2(40, 70);
 		cameraController.pinchSpeed = 0.05f;
-		cameraController.panSpeed = 0.05f;
-		cameraController.inertiaSpeed = 0.05f;
+		cameraController.panSpeed = 3f;
+		cameraController.inertiaSpeed = 1.5f;
 		cameraController.panDesaceleration = 3f;
 		cameraController.bounceForce = 5f;
 		cameraController.bounds = new Vector4(-20, 20, -15, 15);
@@ -139,6 +139,12 @@ static class FishTankScene
 		{
 			Ui.Button(cheats.transform, "Cheat" + cheatNames[i], 0, 240 - 80 * i, 110, 70, cheatNames[i], cheatActions[i]);
 		}
+
+		CameraControllerOrientation orientation = cameraObject.AddComponent<CameraControllerOrientation>();
+		orientation.portraitMode = Ui.Rect(ui, "PortraitFrame", 0, 0, 720, 1280);
+		orientation.landscapeMode = Ui.Rect(ui, "LandscapeFrame", 0, 0, 1280, 720);
+		Ui.Text(orientation.portraitMode.transform, "PortraitTitle", 0, 610, 300, 40, "Fish Tank");
+		Ui.Text(orientation.landscapeMode.transform, "LandscapeTitle", 0, 330, 300, 40, "Fish Tank");
 
 		PaintTools(ui, paint, glass);
 		Onboarding(ui);

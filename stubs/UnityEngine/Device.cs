@@ -125,6 +125,17 @@ namespace Standin
 				case "hold": Hold(F(a[1]), F(a[2]), F(a[3])); break;
 				case "pinch": Pinch(F(a[1]), F(a[2]), F(a[3])); break;
 				case "shake": Shake(); break;
+				case "rotate":
+					bool landscape = a[1] == "landscape";
+					Screen.orientation = landscape ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
+					if ((Screen.width > Screen.height) != landscape)
+					{
+						int w = Screen.width;
+						Screen.width = Screen.height;
+						Screen.height = w;
+					}
+					Player.Frame();
+					break;
 				case "wait": Player.RunSeconds(F(a[1])); break;
 				case "click":
 					target = Named(string.Join(" ", a.Skip(1)));

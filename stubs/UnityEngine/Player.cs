@@ -78,6 +78,9 @@ namespace Standin
 			Input.Clear();
 			Physics.Clear();
 			PlayerPrefs.Forget();
+			Screen.orientation = ScreenOrientation.Portrait;
+			Screen.width = 720;
+			Screen.height = 1280;
 			Facebook.Unity.FB.initialized = false;
 			Prime31.EtceteraAndroid.choosing = false;
 			AdBuddizBinding.videoFetched = false;
