@@ -264,7 +264,7 @@ static class Prefabs
 			b.AddComponent<SphereCollider>().isTrigger = true;
 			Rigidbody body = b.AddComponent<Rigidbody>();
 			body.useGravity = false;
-			body.drag = 0.3f;
+			body.drag = 0f;
 			Model(b, new Color(0.8f, 0.9f, 1f, 0.5f), Vector3.one);
 			GameObject touch = Ui.Object("BubbleTouch", b.transform, Vector3.zero);
 			touch.tag = "BubbleParticle";

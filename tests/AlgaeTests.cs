@@ -71,11 +71,11 @@ public class AlgaeTests
 			sim.Do("drag 100 800 700 800 0.5");
 			float wiped = Glass().ClearedFraction();
 			Assert.True(wiped > 0.1f);
-			sim.Do("tap 72 128");
+			sim.Do("tap 72 320");
 			Assert.True(Glass().ClearedFraction() < wiped / 2);
-			sim.Do("tap 648 128");
+			sim.Do("tap 648 320");
 			Assert.Contains("PaletteColours: picture", sim.Screen);
-			sim.Do("tap 576 384", "wait 0.5");
+			sim.Do("tap 576 512", "wait 0.5");
 			Assert.DoesNotContain("PaletteColours", sim.Screen);
 			sim.Do("toggle FillMode on", "tap 360 700", "wait 0.2");
 			Assert.True(Tank.Instance.mIsClean);

@@ -115,6 +115,7 @@ namespace UnityEngine.UI
 		}
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
+		public ToggleGroup group;
 		bool on;
 
 		public bool isOn
@@ -124,7 +125,20 @@ namespace UnityEngine.UI
 			{
 				if (on == value) return;
 				on = value;
+				if (on && group != null) group.TurnOffAllBut(this);
 				onValueChanged.Invoke(on);
+			}
+		}
+	}
+
+	/// <summary>Of the toggles in a group, turning one on turns the others off.</summary>
+	public class ToggleGroup : Behaviour
+	{
+		internal void TurnOffAllBut(Toggle on)
+		{
+			foreach (Toggle t in FindObjectsOfType<Toggle>())
+			{
+				if (t.group == this && t != on) t.isOn = false;
 			}
 		}
 	}
