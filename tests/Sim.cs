@@ -128,7 +128,6 @@ public class Sim : IDisposable
 	public void Dispose()
 	{
 		Console.SetOut(console);
-		File.WriteAllText(Path.Combine(Path.GetTempPath(), "fq-last-test.log"), Log);
 		try { Directory.Delete(Data, true); } catch (IOException) { }
 	}
 }

@@ -21,7 +21,6 @@ namespace BestHTTP
 		public int StatusCode { get; internal set; }
 		public byte[] Data { get; internal set; }
 		public string DataAsText { get { return Encoding.UTF8.GetString(Data); } }
-		public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
 	}
 
 	public class HTTPRequest

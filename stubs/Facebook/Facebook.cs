@@ -20,7 +20,6 @@ using Standin;
 namespace Facebook.Unity
 {
 	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
 	public enum HttpMethod { GET, POST, DELETE }

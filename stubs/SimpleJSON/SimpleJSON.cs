@@ -68,16 +68,6 @@ namespace SimpleJSON
 			set { Assign(new JSONData(value.ToString("R", inv), true)); }
 		}
 
-		public double AsDouble
-		{
-			get
-			{
-				double d;
-				return double.TryParse(Value, NumberStyles.Float, inv, out d) ? d : 0.0;
-			}
-			set { Assign(new JSONData(value.ToString("R", inv), true)); }
-		}
-
 		public bool AsBool
 		{
 			get

@@ -34,11 +34,6 @@ namespace UnityEngine
 			get { return Settings.Platform; }
 		}
 
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-		}
-
 		public static NetworkReachability internetReachability
 		{
 			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
@@ -78,10 +73,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return Player.GameTime; } }
 		public static float deltaTime { get { return Player.FrameTime; } }
-		public static float unscaledDeltaTime { get { return Player.FrameTime; } }
-		public static float realtimeSinceStartup { get { return Player.GameTime; } }
-		public static int frameCount { get { return Player.FrameCount; } }
-		public static float timeScale = 1f;
 	}
 
 	/// <summary>Keeps the values in a JSON file in the data folder, written at every change.</summary>
@@ -126,12 +117,6 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			if (Values.Remove(key)) Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
@@ -239,7 +224,6 @@ namespace UnityEngine
 		public static bool autorotateToLandscapeRight;
 		public static bool autorotateToPortrait = true;
 		public static bool autorotateToPortraitUpsideDown;
-		public static float dpi { get { return 320; } }
 	}
 
 	public static class SystemInfo
@@ -254,8 +238,6 @@ namespace UnityEngine
 				return File.ReadAllText(file).Trim();
 			}
 		}
-
-		public static string deviceModel { get { return "Stand-in device"; } }
 	}
 
 	public static class Handheld

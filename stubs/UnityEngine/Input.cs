@@ -26,8 +26,6 @@ namespace UnityEngine
 		public Vector3 userAcceleration;
 	}
 
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-
 	public static class Input
 	{
 		/// <summary>What the device reports in one frame.</summary>
@@ -42,8 +40,6 @@ namespace UnityEngine
 		static FrameState current = new FrameState();
 		static readonly Gyroscope gyroscope = new Gyroscope();
 		static Vector3 lastMouse;
-
-		public static bool multiTouchEnabled = true;
 
 		/// <summary>Frames of input waiting to be played, one per frame.</summary>
 		public static int Pending { get { return queued.Count; } }
@@ -112,7 +108,5 @@ namespace UnityEngine
 		public static Vector3 acceleration { get { return current.acceleration; } }
 
 		public static Gyroscope gyro { get { return gyroscope; } }
-
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
 	}
 }

@@ -114,8 +114,6 @@ namespace UnityEngine
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public enum HideFlags { None }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -162,8 +160,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-
-		public bool isStatic { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -293,11 +289,6 @@ namespace UnityEngine
 			return Player.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Player.SceneObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
-		}
-
 		/// <summary>A unit-sized object with a collider and a renderer, as the engine's primitives have.</summary>
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
@@ -363,8 +354,6 @@ namespace UnityEngine
 				Player.EnabledChanged(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
 	}
 
 	public class YieldInstruction
@@ -406,8 +395,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine, null); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -430,11 +417,7 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { Player.StopCoroutines(this, c => c == routine); }
 
-		public void StopAllCoroutines() { Player.StopCoroutines(this, c => true); }
-
 		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time, -1); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.AddInvoke(this, methodName, time, repeatRate); }
 
 		public void CancelInvoke() { Player.CancelInvokes(this, null); }
 

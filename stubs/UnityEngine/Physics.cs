@@ -155,7 +155,6 @@ namespace UnityEngine
 		public float distance;
 
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public struct LayerMask
@@ -170,8 +169,6 @@ namespace UnityEngine
 			names.Add(name);
 			return names.Count - 1;
 		}
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
 	}
 
 	public static class Physics

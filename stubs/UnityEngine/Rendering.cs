@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public int sortingOrder;
 		bool instanced;
 
 		/// <summary>The renderer's own copy of its material, made on first use.</summary>
@@ -142,18 +141,12 @@ namespace UnityEngine
 		PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ATC_RGB4 = 35, ATC_RGBA8 = 36
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
-
-	public enum TextureWrapMode { Repeat, Clamp }
-
 	public class Texture : Object
 	{
 		protected int w, h;
 
 		public virtual int width { get { return w; } }
 		public virtual int height { get { return h; } }
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode;
 	}
 
 	/// <summary>Pixels are kept row by row from the bottom-left corner, as the engine orders them.</summary>
@@ -354,11 +347,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public bool orthographic;
-		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main
@@ -394,23 +382,12 @@ namespace UnityEngine
 			float x = local.x / (local.z * TanHalf * Aspect), y = local.y / (local.z * TanHalf);
 			return new Vector3((x + 1) / 2 * Screen.width, (y + 1) / 2 * Screen.height, local.z);
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 screen)
-		{
-			Ray ray = ScreenPointToRay(screen);
-			Vector3 forward = transform.forward;
-			float along = Vector3.Dot(ray.direction, forward);
-			return ray.GetPoint(screen.z / Math.Max(along, 1e-5f));
-		}
 	}
 
 	public class ParticleSystem : Component
 	{
 		public float startLifetime = 1f;
-		public bool playOnAwake;
 		bool playing;
-
-		public bool isPlaying { get { return playing; } }
 
 		public void Play() { playing = true; }
 
@@ -475,8 +452,6 @@ namespace UnityEngine
 		public bool IsName(string name) { return stateName == name; }
 
 		public float length { get { return stateLength; } }
-
-		public float normalizedTime { get { return stateLength > 0 ? stateTime / stateLength : 0; } }
 	}
 
 	public class Animator : Behaviour
@@ -496,11 +471,7 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { setTriggers.Add(name); }
 
-		public void ResetTrigger(string name) { setTriggers.Remove(name); }
-
 		public void SetBool(string name, bool value) { parameters[name] = value ? 1 : 0; }
-
-		public bool GetBool(string name) { return GetInteger(name) != 0; }
 
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 

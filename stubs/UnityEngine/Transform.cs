@@ -100,12 +100,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -118,8 +112,6 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
 		}
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 
@@ -161,15 +153,6 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string path) { return Find(path); }
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform)
-			{
-				if (t == p) return true;
-			}
-			return false;
-		}
 
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}

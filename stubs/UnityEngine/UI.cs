@@ -63,20 +63,16 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
-
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 	}
 
 	public class RawImage : Graphic
@@ -239,8 +235,6 @@ namespace UnityEngine.EventSystems
 
 		public List<Entry> triggers = new List<Entry>();
 
-		internal bool Handles(EventTriggerType type) { return triggers.Any(e => e.eventID == type); }
-
 		internal void Fire(EventTriggerType type, BaseEventData data)
 		{
 			foreach (Entry e in triggers.Where(e => e.eventID == type).ToList()) e.callback.Invoke(data);
@@ -259,8 +253,6 @@ namespace UnityEngine.EventSystems
 		GameObject pressed;
 		bool dragging;
 		Vector2 pressPosition;
-
-		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 
 		/// <summary>Every UI graphic under the point that takes raycasts, the topmost first.</summary>
 		internal static List<Graphic> GraphicsAt(Vector2 position)

@@ -77,8 +77,6 @@ namespace UnityEngine
 
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(data); }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-
 		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
 
 		public void Dispose() { }
