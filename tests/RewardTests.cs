@@ -137,10 +137,11 @@ public class RewardTests
 		{
 			sim.Buy("Decorations", "Mermaid");
 			sim.DragTo(Find<Mermaid>(), 450, 350);
-			sim.Do("click EditDone", "wait 20");
-			BubbleParticle[] bubbles = UnityEngine.Object.FindObjectsOfType<BubbleParticle>();
-			Assert.NotEmpty(bubbles);
-			sim.Tap(bubbles[0].gameObject);
+			sim.Do("click EditDone");
+			for (int i = 0; i < 60 && UnityEngine.Object.FindObjectsOfType<BubbleParticle>().Count(b => b.transform.localScale.x > 1) == 0; i++) sim.Do("wait 0.5");
+			BubbleParticle big = UnityEngine.Object.FindObjectsOfType<BubbleParticle>().OrderByDescending(b => b.transform.localScale.x).First();
+			Vector3 ahead = Camera.main.WorldToScreenPoint(big.transform.position + big.GetComponent<Rigidbody>().velocity * Standin.Player.FrameTime);
+			sim.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", ahead.x, ahead.y));
 			Assert.NotNull(GameObject.Find("BubblePop(Clone)"));
 
 			Fish fish = Find<Fish>();
