@@ -56,6 +56,18 @@ public class GameSim : Sim
 		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 2", p.x, p.y, x, y));
 	}
 
+	/// <summary>A started game past the walk-through, with the debug cheat's coins.</summary>
+	public static GameSim RichTank()
+	{
+		GameSim sim = new GameSim();
+		sim.StartInTank();
+		sim.FinishOnboarding();
+		sim.Do("click CheatAddMoney");
+		return sim;
+	}
+
+	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
 	/// <summary>The new player's walk-through: allow, swipe the menu open, tap challenges.</summary>
 	public void FinishOnboarding()
 	{

@@ -8,21 +8,10 @@ using Xunit;
 
 public class RewardTests
 {
-	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-	static GameSim RichTank()
-	{
-		GameSim sim = new GameSim();
-		sim.StartInTank();
-		sim.FinishOnboarding();
-		sim.Do("click CheatAddMoney");
-		return sim;
-	}
-
 	[Fact]
 	public void PlantsGrowByStageWithTimeShakeAndBulbsGiveFood()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Plants", "Bulbs");
 			sim.Do("click EditDone");
@@ -41,7 +30,7 @@ public class RewardTests
 			plant = SaveLoad.gameData.plants.Single();
 			Assert.Equal(PlantStates.Grown, plant.mState);
 			int food = SaveLoad.gameData.foodAmount;
-			sim.Tap(Find<Bulbs>().gameObject);
+			sim.Tap(GameSim.Find<Bulbs>().gameObject);
 			Assert.Equal(food + 5, SaveLoad.gameData.foodAmount);
 			Assert.Equal(PlantStates.Seed, plant.mState);
 		}
@@ -50,13 +39,13 @@ public class RewardTests
 	[Fact]
 	public void TheFrogTurnsUpOnResumeAndPaysWhenTapped()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
-			Assert.Null(Find<Frog>());
+			Assert.Null(GameSim.Find<Frog>());
 			sim.Do("pause", "resume", "wait 0.5");
-			Assert.NotNull(Find<Frog>());
+			Assert.NotNull(GameSim.Find<Frog>());
 			int money = SaveLoad.gameData.GetMoney();
-			sim.Tap(Find<FrogSprite>().gameObject);
+			sim.Tap(GameSim.Find<FrogSprite>().gameObject);
 			Assert.Equal(money + 5, SaveLoad.gameData.GetMoney());
 			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<FrogSprite>().Length);
 		}
@@ -65,11 +54,11 @@ public class RewardTests
 	[Fact]
 	public void TheTreasureChestOpensAtItsTimeAndPaysAfterAShake()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			PlayerPrefs.SetString("treasure_time", DateTime.Now.AddMinutes(-1).ToString());
 			sim.Buy("Specials", "Treasure Chest");
-			TreasureChest chest = Find<TreasureChest>();
+			TreasureChest chest = GameSim.Find<TreasureChest>();
 			sim.DragTo(chest, 250, 350);
 			sim.Do("click EditDone", "wait 1");
 			DateTime next = DateTime.Parse(PlayerPrefs.GetString("treasure_time"));
@@ -90,7 +79,7 @@ public class RewardTests
 	[Fact]
 	public void TheOysterOpensWhenTodayBeatsTheAverageByFivePercent()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			GameData data = SaveLoad.gameData;
 			data.averageSteps = 1000;
@@ -98,7 +87,7 @@ public class RewardTests
 			data.stepsData.Add(new StepsData(DateTime.Today.AddDays(-1), 900));
 			data.stepsData.Add(new StepsData(DateTime.Today, 1050));
 			sim.Buy("Specials", "Magic Oyster");
-			MagicOyster oyster = Find<MagicOyster>();
+			MagicOyster oyster = GameSim.Find<MagicOyster>();
 			sim.DragTo(oyster, 450, 350);
 			sim.Do("click EditDone", "wait 2");
 			Assert.Contains("MagicOyster colour (0.8, 0.8, 0.9) playing oyster_closed", sim.Screen);
@@ -115,10 +104,10 @@ public class RewardTests
 	[Fact]
 	public void TheHermitShellPaysThenWaits()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Specials", "Hermit Shell");
-			HermitShell shell = Find<HermitShell>();
+			HermitShell shell = GameSim.Find<HermitShell>();
 			sim.DragTo(shell, 450, 350);
 			sim.Do("click EditDone");
 			int money = SaveLoad.gameData.GetMoney();
@@ -133,10 +122,10 @@ public class RewardTests
 	[Fact]
 	public void TheMermaidsBubblesPopOnATapAndFishPlayWithThem()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Decorations", "Mermaid");
-			sim.DragTo(Find<Mermaid>(), 450, 350);
+			sim.DragTo(GameSim.Find<Mermaid>(), 450, 350);
 			sim.Do("click EditDone");
 			for (int i = 0; i < 60 && UnityEngine.Object.FindObjectsOfType<BubbleParticle>().Count(b => b.transform.localScale.x > 1) == 0; i++) sim.Do("wait 0.5");
 			BubbleParticle big = UnityEngine.Object.FindObjectsOfType<BubbleParticle>().OrderByDescending(b => b.transform.localScale.x).First();
@@ -144,7 +133,7 @@ public class RewardTests
 			sim.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", ahead.x, ahead.y));
 			Assert.NotNull(GameObject.Find("BubblePop(Clone)"));
 
-			Fish fish = Find<Fish>();
+			Fish fish = GameSim.Find<Fish>();
 			fish.ChangeState(FishStates.Swimming);
 			BubbleParticle bubble = UnityEngine.Object.FindObjectsOfType<BubbleParticle>().First();
 			bubble.GetComponent<Rigidbody>().velocity = Vector3.zero;
@@ -157,7 +146,7 @@ public class RewardTests
 	[Fact]
 	public void ARewardedVideoDoublesStepCoinsForItsTime()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Do("click MenuButton", "wait 1", "click VideoButton");
 			Assert.Contains("WatchVideo: button \"Watch Video\"", sim.Screen);

@@ -9,21 +9,10 @@ using Xunit;
 
 public class StoreTests
 {
-	static GameSim RichTank()
-	{
-		GameSim sim = new GameSim();
-		sim.StartInTank();
-		sim.FinishOnboarding();
-		sim.Do("click CheatAddMoney");
-		return sim;
-	}
-
-	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
 	[Fact]
 	public void TheStoreSellsEachKindOfItem()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			GameData data = SaveLoad.gameData;
 			int money = data.GetMoney();
@@ -34,7 +23,7 @@ public class StoreTests
 			Assert.True(data.plants.Single().mSpotId >= 0);
 			sim.Do("click EditDone");
 			sim.Buy("Specials", "Treasure Chest");
-			Assert.True(Find<Chest>().IsFirstTime);
+			Assert.True(GameSim.Find<Chest>().IsFirstTime);
 			sim.Do("click EditDone");
 			sim.Buy("Supplies", "Filter");
 			Assert.True(data.decorativeItems.Single(d => d.id == 30).finishTime > DateTime.Now.AddHours(23));
@@ -50,7 +39,7 @@ public class StoreTests
 	[Fact]
 	public void WithTooFewCoinsNothingIsBoughtAndTheSuckerFishWaitsForDriftwood()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			GameData data = SaveLoad.gameData;
 			data.DeleteDebugMoney();
@@ -75,10 +64,10 @@ public class StoreTests
 	[Fact]
 	public void ADecorationIsPlacedOnTheFloorKeptAndRemoved()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Decorations", "Castle");
-			Decorative castle = Find<Decorative>();
+			Decorative castle = GameSim.Find<Decorative>();
 			sim.DragTo(castle, 250, 350);
 			DecorativeData saved = SaveLoad.gameData.decorativeItems.Single();
 			Assert.Equal(-29.5f, saved.mPosY, 1);
@@ -86,7 +75,7 @@ public class StoreTests
 
 			sim.Restart();
 			sim.Do("wait 3");
-			castle = Find<Decorative>();
+			castle = GameSim.Find<Decorative>();
 			Assert.Equal(new Vector3(saved.mPosX, saved.mPosY, saved.mPosZ), castle.transform.position);
 			sim.Do("click MenuButton", "wait 1", "click EditButton");
 			Assert.Equal(GameState.FishTankEditable, UiController.Instance.State);
@@ -94,7 +83,7 @@ public class StoreTests
 			sim.Tap(castle.gameObject);
 			Assert.Contains("QuestionText: text \"Are you sure you want to remove this item?\"", sim.Screen);
 			sim.Do("click Yes", "wait 0.2");
-			Assert.Null(Find<Decorative>());
+			Assert.Null(GameSim.Find<Decorative>());
 			Assert.Empty(SaveLoad.gameData.decorativeItems);
 		}
 	}
@@ -102,10 +91,10 @@ public class StoreTests
 	[Fact]
 	public void APlacementOverAnotherItemIsRefused()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Decorations", "Castle");
-			sim.DragTo(Find<Decorative>(), 250, 350);
+			sim.DragTo(GameSim.Find<Decorative>(), 250, 350);
 			sim.Do("click EditDone");
 			sim.Buy("Decorations", "Coral");
 			Decorative coral = UnityEngine.Object.FindObjectsOfType<Decorative>().Single(d => d.id == 18);
@@ -132,7 +121,7 @@ public class StoreTests
 	[Fact]
 	public void APhotoFromTheAlbumBecomesTheSquareBackgroundAndStays()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Specials", "Tank Background");
 			Assert.Equal(GameState.TankBackgroundSelect, UiController.Instance.State);
@@ -155,7 +144,7 @@ public class StoreTests
 	[Fact]
 	public void APortraitPhotoIsCroppedToItsMiddleSquare()
 	{
-		using (GameSim sim = RichTank())
+		using (GameSim sim = GameSim.RichTank())
 		{
 			SaveLoad.gameData.AddSpecial(29);
 			sim.Do("click MenuButton", "wait 1", "click TankButton", "click FromGallery", "album " + Photo(sim, 24, 48));

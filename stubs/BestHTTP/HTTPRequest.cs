@@ -7,10 +7,8 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Text.Json;
 using System.Threading.Tasks;
 using Standin;
 
@@ -84,28 +82,7 @@ namespace BestHTTP.JSON
 		/// <summary>The value the JSON text holds; null when the text is not JSON.</summary>
 		public static object Decode(string json)
 		{
-			try
-			{
-				using (JsonDocument doc = JsonDocument.Parse(json)) return Convert(doc.RootElement);
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
-		}
-
-		static object Convert(JsonElement e)
-		{
-			switch (e.ValueKind)
-			{
-				case JsonValueKind.Object: return e.EnumerateObject().ToDictionary(p => p.Name, p => Convert(p.Value));
-				case JsonValueKind.Array: return e.EnumerateArray().Select(Convert).ToList();
-				case JsonValueKind.String: return e.GetString();
-				case JsonValueKind.Number: return e.GetDouble();
-				case JsonValueKind.True: return true;
-				case JsonValueKind.False: return false;
-				default: return null;
-			}
+			return JsonValues.Read(json, false);
 		}
 	}
 }

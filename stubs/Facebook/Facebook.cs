@@ -214,30 +214,7 @@ namespace MiniJSON
 		/// <summary>The value the JSON text holds: dictionaries, lists, numbers (long or double), strings, booleans, null.</summary>
 		public static object Deserialize(string json)
 		{
-			try
-			{
-				using (JsonDocument doc = JsonDocument.Parse(json)) return Convert(doc.RootElement);
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
-		}
-
-		static object Convert(JsonElement e)
-		{
-			switch (e.ValueKind)
-			{
-				case JsonValueKind.Object: return e.EnumerateObject().ToDictionary(p => p.Name, p => Convert(p.Value));
-				case JsonValueKind.Array: return e.EnumerateArray().Select(Convert).ToList();
-				case JsonValueKind.String: return e.GetString();
-				case JsonValueKind.Number:
-					long l;
-					return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-				case JsonValueKind.True: return true;
-				case JsonValueKind.False: return false;
-				default: return null;
-			}
+			return JsonValues.Read(json, true);
 		}
 	}
 }

@@ -121,27 +121,19 @@ namespace Parse
 	{
 		public static object Decode(JsonElement e)
 		{
-			switch (e.ValueKind)
+			return JsonValues.Of(e, true, Typed);
+		}
+
+		static object Typed(Dictionary<string, object> d)
+		{
+			object type;
+			if (d.TryGetValue("__type", out type))
 			{
-				case JsonValueKind.Object:
-					Dictionary<string, object> d = e.EnumerateObject().ToDictionary(p => p.Name, p => Decode(p.Value));
-					object type;
-					if (d.TryGetValue("__type", out type))
-					{
-						if ((string)type == "Pointer") return ParseObject.Pointer((string)d["className"], (string)d["objectId"]);
-						if ((string)type == "File") return new ParseFile((string)d["name"], new Uri((string)d["url"]));
-						if ((string)type == "Date") return DateTime.Parse((string)d["iso"]).ToUniversalTime();
-					}
-					return d;
-				case JsonValueKind.Array: return e.EnumerateArray().Select(Decode).ToList();
-				case JsonValueKind.String: return e.GetString();
-				case JsonValueKind.Number:
-					long l;
-					return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-				case JsonValueKind.True: return true;
-				case JsonValueKind.False: return false;
-				default: return null;
+				if ((string)type == "Pointer") return ParseObject.Pointer((string)d["className"], (string)d["objectId"]);
+				if ((string)type == "File") return new ParseFile((string)d["name"], new Uri((string)d["url"]));
+				if ((string)type == "Date") return DateTime.Parse((string)d["iso"]).ToUniversalTime();
 			}
+			return d;
 		}
 
 		public static object Encode(object v)
