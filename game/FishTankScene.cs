@@ -131,7 +131,7 @@ static class FishTankScene
 		HudButtons(uiController.hudPanel, foodItem, medicineItem);
 		video.transform.SetAsLastSibling();
 
-		GameObject cheats = Ui.Rect(ui, "CheatPanel", 300, 0, 120, 560);
+		GameObject cheats = Ui.Rect(ui, "CheatPanel", -340, 360, 120, 560);
 		Cheat cheat = cheats.AddComponent<Cheat>();
 		string[] cheatNames = { "AddMoney", "DeleteMoney", "Add100Steps", "ClearAlgae", "ShowAlgae", "CheatGrowPlants", "ShowHidePanel" };
 		UnityEngine.Events.UnityAction[] cheatActions = { cheat.AddMoney, cheat.DeleteMoney, cheat.Add100Steps, cheat.ClearAlgae, cheat.ShowAlgae, cheat.CheatGrowPlants, cheat.ShowHidePanel };
@@ -356,7 +356,7 @@ static class FishTankScene
 		GameObject palette = GuiTexture("PaletteButton", new Vector2(0.9f, 0.25f));
 		palette.transform.SetParent(tools.transform, true);
 		PaletteDialog dialog = palette.AddComponent<PaletteDialog>();
-		dialog.canvas = Ui.Object("PaletteCanvas", palette.transform, Vector3.zero);
+		dialog.canvas = glass;
 		dialog.modalBackground = GuiTexture("PaletteColours", new Vector2(0.5f, 0.4f));
 		dialog.modalBackground.transform.SetParent(palette.transform, true);
 		dialog.modalBackground.GetComponent<GUITexture>().pixelInset = new Rect(-200, -60, 400, 120);

@@ -10,11 +10,12 @@ public class AlgaeTests
 {
 	static MobilePaint Glass() { return (MobilePaint)Tank.Instance.dirtyManager.layer; }
 
-	static GameSim DirtyTank()
+	static GameSim DirtyTank(params string[] before)
 	{
 		GameSim sim = new GameSim();
 		sim.StartInTank();
 		sim.FinishOnboarding();
+		sim.Do(before);
 		sim.Do("click CheatShowAlgae", "wait 0.5");
 		return sim;
 	}
@@ -22,10 +23,10 @@ public class AlgaeTests
 	[Fact]
 	public void TheGlassGetsDirtyByPhasesAndWipingCleansIt()
 	{
-		using (GameSim sim = DirtyTank())
+		using (GameSim sim = DirtyTank("drag 500 500 100 450 0.3", "wait 1"))
 		{
 			Assert.Equal(30, Tank.Instance.dirtyManager.DirtyPercentage);
-			Assert.Contains("DirtyManager/AlgaeGlass: MobilePaint", sim.Screen);
+			Assert.Contains("( 360,  640) DirtyManager/AlgaeGlass: MobilePaint", sim.Screen);
 			sim.Do("click MenuButton", "wait 1", "click EditButton");
 			Assert.Contains("Please clean the algae first.", sim.Screen);
 			sim.Do("click OK", "click MenuButton", "wait 1");
@@ -66,15 +67,18 @@ public class AlgaeTests
 		using (GameSim sim = DirtyTank())
 		{
 			Assert.Contains("StartColour: picture colour (0.0, 0.0, 0.0, 0.0)", sim.Screen);
-			sim.Do("slider BrushSize 30");
+			sim.Do("slider BrushSize 30", "toggle FillMode on", "tap 210 140", "drag 360 210 500 210 0.3", "tap 648 320", "tap 648 320");
+			Assert.Contains("BrushMode: toggle \"Brush\" on", sim.Screen);
+			Assert.Equal(0, Glass().ClearedFraction());
 			Assert.Equal(30, Glass().brushSize);
 			sim.Do("drag 100 800 700 800 0.5");
 			float wiped = Glass().ClearedFraction();
 			Assert.True(wiped > 0.1f);
 			sim.Do("tap 72 320");
 			Assert.True(Glass().ClearedFraction() < wiped / 2);
-			sim.Do("tap 648 320");
+			sim.Do("tap 648 320", "drag 100 900 700 900 0.5");
 			Assert.Contains("PaletteColours: picture", sim.Screen);
+			Assert.True(Glass().ClearedFraction() < wiped / 2);
 			sim.Do("tap 576 512", "wait 0.5");
 			Assert.DoesNotContain("PaletteColours", sim.Screen);
 			sim.Do("toggle FillMode on", "tap 360 700", "wait 0.2");

@@ -29,6 +29,7 @@ public class DirtyManager : MonoBehaviour
         layer.enabled = true;
         layer.mossParticle.Stop();
         this.transform.position = new Vector3(0, 0, -100);
+        dirtyCamera.GetComponent<CameraController>().ResetPosition();
     }
 
     public void LayerCelaned()

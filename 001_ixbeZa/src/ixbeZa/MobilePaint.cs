@@ -1,5 +1,6 @@
 /*
- * A painting layer: a texture on the object's renderer that the finger paints on. In brush mode a
+ * A painting layer: a texture on the object's renderer that the finger paints on; a touch that begins
+ * on a UI control or a GUI texture works that tool and paints nothing. In brush mode a
  * stroke draws the brush (brushSize pixels wide) in paintColor along the finger's path; a clear
  * paintColor wipes instead. In fill mode a tap fills the touched area of one colour. ClearImage
  * resets the layer to its clearing image, chosen by ReadClearingImage; the tank uses the layer as
@@ -7,6 +8,7 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace ixbeZa {
 public class MobilePaint : MonoBehaviour {
@@ -24,6 +26,7 @@ public class MobilePaint : MonoBehaviour {
 	Color brushMadeColor;
 	bool fillMode;
 	bool stroking;
+	bool onTool;
 	Vector2 lastPoint;
 
 	void Awake() {
@@ -76,6 +79,15 @@ public class MobilePaint : MonoBehaviour {
 		return false;
 	}
 
+	/// <summary>Whether the point lands on a UI control or a GUI texture drawn over the layer.</summary>
+	static bool OnTool(Touch touch) {
+		if (EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(touch.fingerId)) return true;
+		foreach (GUITexture g in FindObjectsOfType<GUITexture>()) {
+			if (g.enabled && g.HitTest(touch.position)) return true;
+		}
+		return false;
+	}
+
 	Texture2D Brush() {
 		if (brush == null || brushMadeSize != brushSize || brushMadeColor != paintColor) {
 			int size = Mathf.Max(1, brushSize) + 2;
@@ -98,7 +110,8 @@ public class MobilePaint : MonoBehaviour {
 		if (Input.touchCount == 0) return;
 		Touch touch = Input.GetTouch(0);
 		Vector2 point;
-		if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled || !TouchedPoint(touch.position, out point)) {
+		if (touch.phase == TouchPhase.Began) onTool = OnTool(touch);
+		if (onTool || touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled || !TouchedPoint(touch.position, out point)) {
 			if (stroking && mossParticle != null) mossParticle.Stop();
 			stroking = false;
 			return;
