@@ -172,7 +172,7 @@ static class Prefabs
 		GameObject particle = new GameObject("FoodParticle");
 		particle.AddComponent<FoodParticle>();
 		particle.AddComponent<SphereCollider>().isTrigger = true;
-		particle.AddComponent<Rigidbody>().drag = 3f;
+		particle.AddComponent<Rigidbody>().drag = 8f;
 		Model(particle, new Color(0.7f, 0.5f, 0.2f), Vector3.one * 0.5f);
 		FoodEmitter emitter = Ui.Object("Emitter", root.transform, Vector3.zero).AddComponent<FoodEmitter>();
 		emitter.mParticleReference = particle;

@@ -48,6 +48,11 @@ public class RewardTests
 			sim.Tap(GameSim.Find<FrogSprite>().gameObject);
 			Assert.Equal(money + 5, SaveLoad.gameData.GetMoney());
 			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<FrogSprite>().Length);
+			foreach (FrogSprite sprite in UnityEngine.Object.FindObjectsOfType<FrogSprite>()) sim.Tap(sprite.gameObject);
+			Assert.Equal(money + 15, SaveLoad.gameData.GetMoney());
+			LuckyItem.lastAwardedTime = DateTime.Now.AddMinutes(-31);
+			sim.Do("pause", "resume", "wait 0.5");
+			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<FrogSprite>().Length);
 		}
 	}
 

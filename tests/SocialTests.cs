@@ -114,6 +114,28 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void ARemovalSentWithAdditionsIsKeptOnBothSides()
+	{
+		using (GameSim sim = LinkedTank())
+		{
+			Player("101", 0, 0, new Dictionary<string, string> { { "100", "accepted" } });
+			Player("102", 0, 0, new Dictionary<string, string>());
+			Player("103", 0, 0, new Dictionary<string, string>());
+			ParseObject mine = ParseObject.GetQuery("SocialData").WhereEqualTo("facebookId", "100").FindAsync().Result.Single();
+			mine["hookupFriends"] = new Dictionary<string, string> { { "101", "accepted" } };
+			mine.SaveAsync().Wait();
+			sim.Do("click HookupFriends", "wait 1", "click CloseHookups", "click FriendsButton", "click HookupFriends", "wait 1");
+			foreach (FriendsHookUpUIElement friend in UnityEngine.Object.FindObjectsOfType<FriendsHookUpUIElement>().Where(f => int.Parse(f.GetID()) < 104))
+			{
+				sim.Tap(friend.toggle.gameObject);
+			}
+			sim.Do("click SendHookups", "wait 1");
+			Assert.Equal(new[] { "102", "103" }, Hookups("100").Keys.OrderBy(k => k));
+			Assert.Empty(Hookups("101"));
+		}
+	}
+
+	[Fact]
 	public void TheSaveGoesToTheBackendAndALinkedAccountCanLoadItBack()
 	{
 		using (GameSim sim = LinkedTank())

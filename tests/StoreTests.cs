@@ -89,6 +89,28 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void APlantDroppedOnAPlantSpotTakesThatSpot()
+	{
+		using (GameSim sim = GameSim.RichTank())
+		{
+			Spot[] spots = SpotController.Instance.plantSpots.ToArray();
+			foreach (int id in new[] { 19, 20 })
+			{
+				sim.Buy("Plants", id == 19 ? "Bamboo" : "Grass");
+				Plant plant = UnityEngine.Object.FindObjectsOfType<Plant>().Single(p => p.id == id);
+				Spot free = spots.First(s => s.IsFree);
+				// The camera pans with the finger: panned to its limit first, it stays nearly still.
+				int way = free.transform.position.x < plant.transform.position.x ? -1 : 1;
+				sim.Do("drag " + (360 - way * 260) + " 1050 " + (360 + way * 260) + " 1050 0.3", "wait 1");
+				Vector3 to = GameSim.OnScreen(free.gameObject);
+				sim.DragTo(plant, to.x, to.y);
+				Assert.Equal(Array.IndexOf(spots, free), SaveLoad.gameData.plants.Last().mSpotId);
+				sim.Do("click EditDone");
+			}
+		}
+	}
+
+	[Fact]
 	public void APlacementOverAnotherItemIsRefused()
 	{
 		using (GameSim sim = GameSim.RichTank())

@@ -1,5 +1,6 @@
 /*
- * Puts a lucky item in the tank when its condition holds and none of its kind is there yet.
+ * Puts a lucky item in the tank when its condition holds and none of its kind is there yet; one
+ * whose paying parts were all tapped is spent and taken away.
  */
 using UnityEngine;
 
@@ -25,7 +26,14 @@ public class LuckyItemFactory : MonoBehaviour
 	{
 		foreach (LuckyItem prefab in luckyItems)
 		{
-			if (FindObjectOfType(prefab.GetType()) == null && prefab.SatisfiesCondition())
+			LuckyItem present = (LuckyItem)FindObjectOfType(prefab.GetType());
+			if (present != null && prefab.GetComponentsInChildren<LuckyItem>().Length > 1 && present.GetComponentsInChildren<LuckyItem>().Length == 1)
+			{
+				// Every part that pays was tapped: the item is spent.
+				Destroy(present.gameObject);
+				present = null;
+			}
+			if (present == null && prefab.SatisfiesCondition())
 			{
 				Instantiate(prefab.gameObject);
 			}

@@ -155,6 +155,26 @@ public class Plant : Item
 		}
 	}
 
+	/// <summary>A dragged plant goes to the plant spot under the finger, else it follows the floor as decorations do.</summary>
+	public override void FindReferencePosition(Vector3 touchPosition)
+	{
+		RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(touchPosition), 200f);
+		Spot spot = hits.Select(h => h.collider.GetComponent<Spot>()).FirstOrDefault(s => SpotController.Instance.plantSpots.Contains(s));
+		RaycastHit[] floor = hits.Where(h => h.collider.tag == "Floor").ToArray();
+		if (spot != null)
+		{
+			transform.position = spot.transform.position;
+		}
+		else if (floor.Length > 0)
+		{
+			transform.position = floor[0].point;
+		}
+		else
+		{
+			base.FindReferencePosition(touchPosition);
+		}
+	}
+
 	public override void Place()
 	{
 		IsEditable = false;

@@ -7,7 +7,7 @@
  *    "apprequests": [{"id": "...", "from": {"id": "...", "name": "..."}, "message": "...", "data": "Hookup"}]}
  * Deleting an app request removes it from the file. A missing file means no account on the device.
  * The session stays in the data folder (facebook-session.json) until the app's data is wiped.
- * Callbacks come on the next frame.
+ * Answers come back after the network latency, in the order they were asked for.
  */
 using System;
 using System.Collections.Generic;
@@ -95,9 +95,10 @@ namespace Facebook.Unity
 			return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)).AsObject() : null;
 		}
 
+		/// <summary>The answer comes back over the network: after the latency, behind the answers asked for before it.</summary>
 		static void Later<T>(FacebookDelegate<T> callback, Result result) where T : IResult
 		{
-			Player.Post(() => { if (callback != null) callback((T)(IResult)result); });
+			Player.Arrive(Player.Expect(), () => { if (callback != null) callback((T)(IResult)result); });
 		}
 
 		public static bool IsInitialized { get { return initialized; } }
