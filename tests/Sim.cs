@@ -32,6 +32,7 @@ public class Sim : IDisposable
 		Environment.SetEnvironmentVariable("FQ_FACEBOOK", Path.Combine(Data, "facebook.json"));
 		Environment.SetEnvironmentVariable("FQ_PLATFORM", platform);
 		Environment.SetEnvironmentVariable("FQ_DEBUG", debug ? "1" : "0");
+		Device.Online = true;
 		Console.SetOut(log);
 		NewProcess();
 	}

@@ -156,10 +156,9 @@ public class StoreTests
 
 			sim.Restart();
 			sim.Do("wait 3");
-			background = (Texture2D)GameObject.Find("ft_fish_tank_bg_mesh").GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
-			Assert.Equal(30, background.width);
+			Assert.Contains("ft_fish_tank_bg_mesh: picture 30x30", sim.Screen);
 			sim.Do("click MenuButton", "wait 1", "click TankButton", "click DefaultBackground");
-			Assert.Equal(64, GameObject.Find("ft_fish_tank_bg_mesh").GetComponent<MeshRenderer>().sharedMaterial.mainTexture.width);
+			Assert.Contains("ft_fish_tank_bg_mesh: picture 64x64", sim.Screen);
 		}
 	}
 

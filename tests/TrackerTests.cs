@@ -250,20 +250,17 @@ public class TrackerTests
 	[Fact]
 	public void NetworkMonitorReportsWhenTheVerdictFlips()
 	{
-		using (Sim sim = Start())
+		using (GameSim sim = new GameSim())
 		{
 			List<string> events = new List<string>();
 			NetworkMonitor.OnConnectionEstablished = () => events.Add("online");
 			NetworkMonitor.OnConnectionLost = () => events.Add("offline");
-			NetworkMonitor.Initialize();
-			sim.Seconds(3);
+			sim.Do("wait 3");
 			Assert.Equal(new[] { "online" }, events);
-			string web = Environment.GetEnvironmentVariable("FQ_WEB");
-			Environment.SetEnvironmentVariable("FQ_WEB", "http://127.0.0.1:9");
-			sim.Seconds(21);
+			sim.Do("network off", "wait 21");
 			Assert.Equal(new[] { "online", "offline" }, events);
-			Environment.SetEnvironmentVariable("FQ_WEB", web);
-			sim.Seconds(4);
+			Assert.Contains("Network connection offline: Reachability test failed.", sim.Log);
+			sim.Do("network on", "wait 15");
 			Assert.Equal(new[] { "online", "offline", "online" }, events);
 		}
 	}

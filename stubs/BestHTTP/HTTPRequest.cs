@@ -49,9 +49,6 @@ namespace BestHTTP
 
 		public HTTPRequest Send()
 		{
-			HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Settings.Loopback(Uri.AbsoluteUri));
-			foreach (KeyValuePair<string, string> h in headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
-			if (fields.Count > 0) message.Content = new FormUrlEncodedContent(fields);
 			Player.BeginIO();
 			Player.Answer answer = Player.Expect();
 			Task.Run(async () =>
@@ -59,6 +56,9 @@ namespace BestHTTP
 				HTTPResponse response = null;
 				try
 				{
+					HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Settings.Loopback(Uri.AbsoluteUri));
+					foreach (KeyValuePair<string, string> h in headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
+					if (fields.Count > 0) message.Content = new FormUrlEncodedContent(fields);
 					HttpResponseMessage reply = await client.SendAsync(message);
 					response = new HTTPResponse { StatusCode = (int)reply.StatusCode, Data = await reply.Content.ReadAsByteArrayAsync() };
 				}

@@ -36,7 +36,7 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability
 		{
-			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+			get { return Device.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
 		}
 
 		public static string loadedLevelName { get { return Player.LoadedScene; } }

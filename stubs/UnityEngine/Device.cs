@@ -1,8 +1,9 @@
 /*
  * Stand-in for the device the game runs on and for the renderer: it turns device commands (taps,
- * drags, holds, shakes, UI clicks, app links, album picks, waiting, pausing, quitting) into the
- * input and messages the engine delivers, and `show` prints what the screen shows as text: each
- * visible object with its screen position, and the content of texts, buttons, toggles and sliders.
+ * drags, holds, shakes, UI clicks, app links, album picks, the network going off and on, waiting,
+ * pausing, quitting) into the input and messages the engine delivers, and `show` prints what the
+ * screen shows as text: each visible object with its screen position, and the content of texts,
+ * buttons, toggles, sliders and pictures.
  */
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,9 @@ namespace Standin
 	public static class Device
 	{
 		static readonly CultureInfo inv = CultureInfo.InvariantCulture;
+
+		/// <summary>Whether the device has a network; without one, web requests fail.</summary>
+		public static volatile bool Online = true;
 
 		static float F(string s) { return float.Parse(s, inv); }
 
@@ -160,6 +164,10 @@ namespace Standin
 					Prime31.EtceteraAndroid.Pick(string.Join(" ", a.Skip(1)));
 					Player.Frame();
 					break;
+				case "network":
+					Online = a[1] == "on";
+					Player.Frame();
+					break;
 				case "pause": Player.Broadcast("OnApplicationPause", true); break;
 				case "resume":
 					Player.Broadcast("OnApplicationPause", false);
@@ -207,6 +215,11 @@ namespace Standin
 			if (go.transform is RectTransform) return null;
 			MonoBehaviour script = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().Assembly != typeof(MonoBehaviour).Assembly);
 			Renderer r = go.GetComponentsInChildren<Renderer>().FirstOrDefault(x => x.enabled);
+			Renderer own = go.GetComponent<Renderer>();
+			if (script == null && own != null && own.enabled && own.sharedMaterial != null && own.sharedMaterial.mainTexture != null)
+			{
+				return string.Format(inv, "picture {0}x{1}", own.sharedMaterial.mainTexture.width, own.sharedMaterial.mainTexture.height);
+			}
 			if (script == null || r == null) return null;
 			Color c = r.sharedMaterial == null ? Color.white : r.sharedMaterial.color;
 			Animator animator = go.GetComponent<Animator>();

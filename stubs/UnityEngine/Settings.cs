@@ -1,7 +1,7 @@
 /*
  * The stand-ins' settings, read from environment variables each time they are needed (see README),
  * and the device's browser. Every web address the game asks for is sent to the loopback web-service
- * stand-in: the host becomes the first part of the path there.
+ * stand-in: the host becomes the first part of the path there; without a network they fail.
  */
 using System;
 using System.IO;
@@ -39,11 +39,13 @@ namespace Standin
 		/// <summary>FQ_WEB: the address of the loopback web-service stand-in.</summary>
 		public static string WebBase { get { return Get("FQ_WEB", "http://127.0.0.1:8765"); } }
 
-		/// <summary>The loopback address that stands for a web address: the host becomes the first part of the path.</summary>
+		/// <summary>The loopback address that stands for a web address: the host becomes the first part of the path. Without a network it fails.</summary>
 		public static string Loopback(string url)
 		{
 			Uri uri = new Uri(url);
-			if (uri.IsFile || uri.IsLoopback) return url;
+			if (uri.IsFile) return url;
+			if (!Device.Online) throw new HttpRequestException("the device has no network");
+			if (uri.IsLoopback) return url;
 			return WebBase.TrimEnd('/') + "/" + uri.Host + uri.PathAndQuery;
 		}
 	}
