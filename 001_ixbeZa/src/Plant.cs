@@ -160,14 +160,14 @@ public class Plant : Item
 	{
 		RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(touchPosition), 200f);
 		Spot spot = hits.Select(h => h.collider.GetComponent<Spot>()).FirstOrDefault(s => SpotController.Instance.plantSpots.Contains(s));
-		RaycastHit[] floor = hits.Where(h => h.collider.tag == "Floor").ToArray();
+		RaycastHit floor = hits.FirstOrDefault(h => h.collider.tag == "Floor");
 		if (spot != null)
 		{
 			transform.position = spot.transform.position;
 		}
-		else if (floor.Length > 0)
+		else if (floor.collider != null)
 		{
-			transform.position = floor[0].point;
+			transform.position = floor.point;
 		}
 		else
 		{
