@@ -15,6 +15,7 @@ public class AlgaeTests
 		GameSim sim = new GameSim();
 		sim.StartInTank();
 		sim.FinishOnboarding();
+		sim.DismissHint();
 		sim.Do(before);
 		sim.Do("click CheatShowAlgae", "wait 0.5");
 		return sim;

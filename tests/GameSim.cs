@@ -49,11 +49,52 @@ public class GameSim : Sim
 		Do("click MenuButton", "wait 1", "click StoreButton", "click Category" + category, "click " + item, "click Yes", "wait 0.5");
 	}
 
-	/// <summary>Holds a bought item, then drags it to a point of the screen and lets go.</summary>
-	public void DragTo(Component item, float x, float y)
+	static string DragCommand(Vector3 a, Vector3 b, float seconds)
 	{
-		Vector3 p = OnScreen(item.gameObject);
-		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 2", p.x, p.y, x, y));
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} {4}", a.x, a.y, b.x, b.y, seconds);
+	}
+
+	/// <summary>A drag on empty water that pans the camera to its limit the way a finger will go, where it then stays under that finger.</summary>
+	void PanToward(Vector3 way)
+	{
+		Vector3 step = new Vector3(240 * Math.Sign(Math.Round(way.x / 20)), 250 * Math.Sign(Math.Round(way.y / 20)));
+		Do(DragCommand(new Vector3(360, 850) - step, new Vector3(360, 850) + step, 0.3f), "wait 1");
+	}
+
+	/// <summary>Drags an item to where a point of the tank is and lets go. The camera pans with the finger: a bought
+	/// item follows any finger at once, so the finger goes down beside the point and moves onto it; any other is held
+	/// and dragged after the camera is panned to its limit the way the finger will go.</summary>
+	public void DragTo(Component item, Vector3 to)
+	{
+		Vector3 at = Camera.main.WorldToScreenPoint(to);
+		if (item.GetComponent<Item>().IsEditable)
+		{
+			Do(DragCommand(at + new Vector3(10, 0), at, 0.3f));
+			return;
+		}
+		for (int i = 0; i < 2; i++)
+		{
+			PanToward(Camera.main.WorldToScreenPoint(to) - OnScreen(item.gameObject));
+		}
+		Do(DragCommand(OnScreen(item.gameObject), Camera.main.WorldToScreenPoint(to), 2));
+	}
+
+	/// <summary>A point of the tank's floor.</summary>
+	public static Vector3 Floor(float x, float z) { return new Vector3(x, -29.5f, z); }
+
+	/// <summary>The hint that follows the fish, tapped and its message closed, as a player clears it out of the way of the next touches.</summary>
+	public void DismissHint()
+	{
+		if (GameObject.Find("TutorialHint") != null) Do("click TutorialHint", "click OK");
+	}
+
+	/// <summary>A swipe along the menu button that opens or closes the side menu, begun at the end of the button
+	/// farther from the hint that follows the fish, which would take the touch.</summary>
+	public void SwipeMenu(bool open)
+	{
+		GameObject hint = GameObject.Find("TutorialHint");
+		float y = hint != null && Camera.main.WorldToScreenPoint(hint.transform.position).y > 640 ? 590 : 690;
+		Do(DragCommand(new Vector3(open ? 45 : 300, y), new Vector3(open ? 300 : 45, y), 0.2f), "wait 1");
 	}
 
 	/// <summary>A started game past the walk-through, with the debug cheat's coins.</summary>
@@ -62,6 +103,7 @@ public class GameSim : Sim
 		GameSim sim = new GameSim();
 		sim.StartInTank();
 		sim.FinishOnboarding();
+		sim.DismissHint();
 		sim.Do("click CheatAddMoney");
 		return sim;
 	}
@@ -71,6 +113,8 @@ public class GameSim : Sim
 	/// <summary>The new player's walk-through: allow, swipe the menu open, tap challenges.</summary>
 	public void FinishOnboarding()
 	{
-		Do("click AllowNotifications", "drag 45 640 300 640", "wait 1", "click ChallengesButton", "wait 1");
+		Do("click AllowNotifications");
+		SwipeMenu(true);
+		Do("click ChallengesButton", "wait 1");
 	}
 }

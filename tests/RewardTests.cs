@@ -64,7 +64,7 @@ public class RewardTests
 			PlayerPrefs.SetString("treasure_time", DateTime.Now.AddMinutes(-1).ToString());
 			sim.Buy("Specials", "Treasure Chest");
 			TreasureChest chest = GameSim.Find<TreasureChest>();
-			sim.DragTo(chest, 250, 350);
+			sim.DragTo(chest, GameSim.Floor(-10, 40));
 			sim.Do("click EditDone", "wait 1");
 			DateTime next = DateTime.Parse(PlayerPrefs.GetString("treasure_time"));
 			Assert.Equal(DateTime.Today.AddDays(1), next.Date);
@@ -93,7 +93,7 @@ public class RewardTests
 			data.stepsData.Add(new StepsData(DateTime.Today, 1050));
 			sim.Buy("Specials", "Magic Oyster");
 			MagicOyster oyster = GameSim.Find<MagicOyster>();
-			sim.DragTo(oyster, 450, 350);
+			sim.DragTo(oyster, GameSim.Floor(10, 40));
 			sim.Do("click EditDone", "wait 2");
 			Assert.Contains("MagicOyster colour (0.8, 0.8, 0.9) playing oyster_closed", sim.Screen);
 			data.stepsData[1].mSteps = 1051;
@@ -113,7 +113,7 @@ public class RewardTests
 		{
 			sim.Buy("Specials", "Hermit Shell");
 			HermitShell shell = GameSim.Find<HermitShell>();
-			sim.DragTo(shell, 450, 350);
+			sim.DragTo(shell, GameSim.Floor(10, 40));
 			sim.Do("click EditDone");
 			int money = SaveLoad.gameData.GetMoney();
 			sim.Tap(shell.gameObject);
@@ -130,7 +130,7 @@ public class RewardTests
 		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Decorations", "Mermaid");
-			sim.DragTo(GameSim.Find<Mermaid>(), 450, 350);
+			sim.DragTo(GameSim.Find<Mermaid>(), GameSim.Floor(10, 40));
 			sim.Do("click EditDone");
 			for (int i = 0; i < 60 && UnityEngine.Object.FindObjectsOfType<BubbleParticle>().Count(b => b.transform.localScale.x > 1) == 0; i++) sim.Do("wait 0.5");
 			BubbleParticle big = UnityEngine.Object.FindObjectsOfType<BubbleParticle>().OrderByDescending(b => b.transform.localScale.x).First();

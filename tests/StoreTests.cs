@@ -68,7 +68,7 @@ public class StoreTests
 		{
 			sim.Buy("Decorations", "Castle");
 			Decorative castle = GameSim.Find<Decorative>();
-			sim.DragTo(castle, 250, 350);
+			sim.DragTo(castle, GameSim.Floor(-10, 40));
 			DecorativeData saved = SaveLoad.gameData.decorativeItems.Single();
 			Assert.Equal(-29.5f, saved.mPosY, 1);
 			sim.Do("click EditDone");
@@ -99,11 +99,7 @@ public class StoreTests
 				sim.Buy("Plants", id == 19 ? "Bamboo" : "Grass");
 				Plant plant = UnityEngine.Object.FindObjectsOfType<Plant>().Single(p => p.id == id);
 				Spot free = spots.First(s => s.IsFree);
-				// The camera pans with the finger: panned to its limit first, it stays nearly still.
-				int way = free.transform.position.x < plant.transform.position.x ? -1 : 1;
-				sim.Do("drag " + (360 - way * 260) + " 1050 " + (360 + way * 260) + " 1050 0.3", "wait 1");
-				Vector3 to = GameSim.OnScreen(free.gameObject);
-				sim.DragTo(plant, to.x, to.y);
+				sim.DragTo(plant, free.transform.position);
 				Assert.Equal(Array.IndexOf(spots, free), SaveLoad.gameData.plants.Last().mSpotId);
 				sim.Do("click EditDone");
 			}
@@ -116,14 +112,18 @@ public class StoreTests
 		using (GameSim sim = GameSim.RichTank())
 		{
 			sim.Buy("Decorations", "Castle");
-			sim.DragTo(GameSim.Find<Decorative>(), 250, 350);
+			Decorative castle = GameSim.Find<Decorative>();
+			sim.DragTo(castle, GameSim.Floor(-10, 40));
 			sim.Do("click EditDone");
 			sim.Buy("Decorations", "Coral");
 			Decorative coral = UnityEngine.Object.FindObjectsOfType<Decorative>().Single(d => d.id == 18);
-			sim.DragTo(coral, 250, 350);
+			sim.DragTo(coral, castle.transform.position);
 			Assert.Single(SaveLoad.gameData.decorativeItems);
-			Assert.Contains("colour (1.0, 0.0, 0.0)", sim.Screen);
-			sim.DragTo(coral, 480, 350);
+			// Until it is placed, the coral blinks: it is seen red in one of two looks 0.2 s apart.
+			string seen = sim.Screen;
+			sim.Do("wait 0.2");
+			Assert.Contains("colour (1.0, 0.0, 0.0)", seen + sim.Screen);
+			sim.DragTo(coral, GameSim.Floor(10, 40));
 			Assert.Equal(2, SaveLoad.gameData.decorativeItems.Count);
 		}
 	}
