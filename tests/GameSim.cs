@@ -88,15 +88,6 @@ public class GameSim : Sim
 		if (GameObject.Find("TutorialHint") != null) Do("click TutorialHint", "click OK");
 	}
 
-	/// <summary>A swipe along the menu button that opens or closes the side menu, begun at the end of the button
-	/// farther from the hint that follows the fish, which would take the touch.</summary>
-	public void SwipeMenu(bool open)
-	{
-		GameObject hint = GameObject.Find("TutorialHint");
-		float y = hint != null && Camera.main.WorldToScreenPoint(hint.transform.position).y > 640 ? 590 : 690;
-		Do(DragCommand(new Vector3(open ? 45 : 300, y), new Vector3(open ? 300 : 45, y), 0.2f), "wait 1");
-	}
-
 	/// <summary>A started game past the walk-through, with the debug cheat's coins.</summary>
 	public static GameSim RichTank()
 	{
@@ -113,8 +104,6 @@ public class GameSim : Sim
 	/// <summary>The new player's walk-through: allow, swipe the menu open, tap challenges.</summary>
 	public void FinishOnboarding()
 	{
-		Do("click AllowNotifications");
-		SwipeMenu(true);
-		Do("click ChallengesButton", "wait 1");
+		Do("click AllowNotifications", "drag 45 640 300 640", "wait 1", "click ChallengesButton", "wait 1");
 	}
 }

@@ -22,7 +22,6 @@ public class ScreenTests
 	{
 		using (GameSim sim = PlainTank())
 		{
-			sim.DismissHint();
 			sim.Do("click MenuButton", "wait 1", "click SettingsButton");
 			Assert.Contains("MoreThanAverage: toggle \"Tell me when I beat my average\" on", sim.Screen);
 			Assert.Contains("DailyDigestTime: text \"10:00\"", sim.Screen);
@@ -78,7 +77,7 @@ public class ScreenTests
 			Assert.Equal(GameState.OnboardingPermission, UiController.Instance.State);
 			sim.Do("click NotNow");
 			Assert.Equal(GameState.OnboardingOffOpenMenu, UiController.Instance.State);
-			sim.SwipeMenu(true);
+			sim.Do("drag 45 640 300 640", "wait 1");
 			Assert.Equal(GameState.OnboardingAllowChallenge, UiController.Instance.State);
 			sim.Do("click ChallengesButton", "wait 1");
 			Assert.Equal(GameState.FishTank, UiController.Instance.State);
@@ -88,10 +87,10 @@ public class ScreenTests
 			Assert.Equal(GameState.FishTank, UiController.Instance.State);
 			Assert.DoesNotContain("OnboardingHint", sim.Screen);
 
-			sim.SwipeMenu(true);
+			sim.Do("drag 45 640 300 640", "wait 1");
 			Assert.Equal(GameState.FishTankWithMenu, UiController.Instance.State);
 			Assert.Contains("( 150,  640) Canvas/FishTankMenu: image", sim.Screen);
-			sim.SwipeMenu(false);
+			sim.Do("drag 300 640 45 640", "wait 1");
 			Assert.Equal(GameState.FishTank, UiController.Instance.State);
 			string[] buttons = { "EditButton", "StoreButton", "FriendsButton", "SettingsButton" };
 			GameState[] states = { GameState.FishTankEditable, GameState.OnCategorySelection, GameState.OnFriendsMenu, GameState.Settings };

@@ -52,7 +52,6 @@ public class SocialTests
 		FacebookAccount(sim, requests);
 		sim.StartInTank();
 		sim.FinishOnboarding();
-		sim.DismissHint();
 		sim.Do("click MenuButton", "wait 1", "click FriendsButton", "click FacebookLogin", "wait 1");
 		return sim;
 	}

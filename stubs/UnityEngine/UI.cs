@@ -267,7 +267,8 @@ namespace UnityEngine.EventSystems
 				}
 			}
 			hits.Reverse();
-			return hits;
+			// Screen-space overlay canvases are drawn over world-space ones and take the touch first.
+			return hits.OrderBy(g => g.GetComponentInParent<Canvas>() is Canvas c && c.renderMode == RenderMode.WorldSpace).ToList();
 		}
 
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
