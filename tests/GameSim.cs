@@ -33,8 +33,7 @@ public class GameSim : Sim
 	/// <summary>A finger drags from one object to another over the given time, and stays there a while.</summary>
 	public void Drag(GameObject from, GameObject to, float seconds, float hold = 0)
 	{
-		Vector3 a = OnScreen(from), b = OnScreen(to);
-		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} {4} {5}", a.x, a.y, b.x, b.y, seconds, hold));
+		Do(DragCommand(OnScreen(from), OnScreen(to), seconds, hold));
 	}
 
 	/// <summary>Starts the game and picks the test-steps tracker, which brings the tank.</summary>
@@ -49,9 +48,9 @@ public class GameSim : Sim
 		Do("click MenuButton", "wait 1", "click StoreButton", "click Category" + category, "click " + item, "click Yes", "wait 0.5");
 	}
 
-	static string DragCommand(Vector3 a, Vector3 b, float seconds)
+	static string DragCommand(Vector3 a, Vector3 b, float seconds, float hold = 0)
 	{
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} {4}", a.x, a.y, b.x, b.y, seconds);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} {4} {5}", a.x, a.y, b.x, b.y, seconds, hold);
 	}
 
 	/// <summary>A drag on empty water that pans the camera to its limit the way a finger will go, where it then stays under that finger.</summary>
