@@ -90,8 +90,11 @@ public class FishTests
 			Vector3 fish = GameSim.OnScreen(TheFish().gameObject);
 			sim.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag 110 80 {0} {1} 0.3 5", fish.x, fish.y + 150));
 			Assert.True(SaveLoad.gameData.foodAmount < 12);
-			sim.Do("wait 15");
+			for (int i = 0; i < 300 && TheFish().currentlyEaten < 1; i++) sim.Do("wait 0.1");
+			// one bite of a diet of three feeds the fish for a third of the 12 hours it takes to get hungry
+			Assert.InRange((DateTime.Now - SaveLoad.gameData.fishes[0].mLastFullyFed).TotalHours, 8.9, 9.1);
 			Assert.Equal(FishStates.Happy, TheFish().mainState);
+			for (int i = 0; i < 300 && TheFish().currentlyEaten < 2; i++) sim.Do("wait 0.1");
 			Assert.True(SaveLoad.gameData.fishes[0].mLastFullyFed > DateTime.Now.AddHours(-2));
 			Assert.Contains("FoodLabel: text \"" + SaveLoad.gameData.foodAmount + "\"", sim.Screen);
 		}

@@ -73,11 +73,12 @@ public class RewardTests
 			int money = SaveLoad.gameData.GetMoney();
 			sim.Tap(chest.gameObject);
 			Assert.Equal(money, SaveLoad.gameData.GetMoney());
-			sim.Do("shake", "wait 6");
+			sim.Do("shake", "wait 0.5", "shake", "wait 6");
 			sim.Tap(chest.gameObject);
 			sim.Do("wait 0.5");
-			Assert.Equal(money + 50, SaveLoad.gameData.GetMoney());
-			Assert.Contains("CoinAmount: text \"+50\"", sim.Screen);
+			// the reward and a coin for every two shakes
+			Assert.Equal(money + 51, SaveLoad.gameData.GetMoney());
+			Assert.Contains("CoinAmount: text \"+51\"", sim.Screen);
 		}
 	}
 
@@ -103,6 +104,28 @@ public class RewardTests
 			sim.Tap(oyster.gameObject);
 			Assert.Equal(money + 45, data.GetMoney());
 			Assert.Equal(DateTime.Today, DateTime.Parse(PlayerPrefs.GetString("last_oyster")).Date);
+
+			// the next day it opens again and pays again
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			DateTime today = DateTime.Today;
+			try
+			{
+				foreach (string other in new[] { "Etc/GMT-14", "Etc/GMT+12" })
+				{
+					Environment.SetEnvironmentVariable("TZ", other);
+					TimeZoneInfo.ClearCachedData();
+					if (DateTime.Today != today) break;
+				}
+				sim.Do("wait 61");
+				Assert.Contains("playing oyster_open", sim.Screen);
+				sim.Tap(oyster.gameObject);
+				Assert.Equal(money + 90, data.GetMoney());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
 		}
 	}
 

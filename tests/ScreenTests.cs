@@ -53,7 +53,7 @@ public class ScreenTests
 				tutorial.AddMessage(7);
 			}
 			tutorial.StartTutorial();
-			string[] expected = { "A lucky frog!", "Your fish is sick!", "A lucky frog!", "Your fish is sick!" };
+			string[] expected = { "A lucky frog!", "Your fish is sick!", "A lucky frog!", "Your fish is sick!", "Your fish is sick!" };
 			foreach (string text in expected)
 			{
 				Assert.Contains("MessageText: text \"" + text, sim.Screen);
@@ -61,10 +61,7 @@ public class ScreenTests
 			}
 			Assert.DoesNotContain("MessageText", sim.Screen);
 			Assert.Equal(2, PlayerPrefs.GetInt("TutorialKey3"));
-			tutorial.StartTutorial();
-			Assert.Contains("MessageText: text \"Your fish is sick!", sim.Screen);
-			sim.Do("click OK");
-			Assert.DoesNotContain("MessageText", sim.Screen);
+			Assert.Equal(3, PlayerPrefs.GetInt("TutorialKey7"));
 		}
 	}
 

@@ -132,6 +132,45 @@ public class SocialTests
 			sim.Do("click SendHookups", "wait 1");
 			Assert.Equal(new[] { "102", "103" }, Hookups("100").Keys.OrderBy(k => k));
 			Assert.Empty(Hookups("101"));
+
+			sim.Do("click OK", "network off", "click FriendsButton", "click HookupFriends", "wait 1");
+			Assert.Contains("MessageText: text \"Your online game could not be loaded.\"", sim.Screen);
+		}
+	}
+
+	[Fact]
+	public void AHookupCheckedAgainKeepsItsPlaceAndOneUncheckedIsNotAsked()
+	{
+		using (GameSim sim = LinkedTank())
+		{
+			Player("101", 0, 0, new Dictionary<string, string> { { "100", "accepted" } });
+			foreach (string id in new[] { "102", "103", "104", "105" }) Player(id, 0, 0, new Dictionary<string, string>());
+			ParseObject mine = ParseObject.GetQuery("SocialData").WhereEqualTo("facebookId", "100").FindAsync().Result.Single();
+			mine["hookupFriends"] = new Dictionary<string, string> { { "101", "accepted" } };
+			mine.SaveAsync().Wait();
+			sim.Do("click HookupFriends", "wait 1", "click CloseHookups", "click FriendsButton", "click HookupFriends", "wait 1");
+			FriendsHookUpUIElement[] friends = UnityEngine.Object.FindObjectsOfType<FriendsHookUpUIElement>().OrderBy(f => f.GetID()).ToArray();
+			foreach (int i in new[] { 0, 0, 1, 2, 3, 4, 3 }) sim.Tap(friends[i].toggle.gameObject);
+			Assert.False(friends[4].toggle.isOn);
+			sim.Do("click SendHookups", "wait 1");
+			Assert.Equal(new[] { "101", "102", "103" }, Hookups("100").Keys.OrderBy(k => k));
+			Assert.Equal("accepted", Hookups("101")["100"]);
+		}
+	}
+
+	[Fact]
+	public void AnInviteWhoseLoginFailedIsNotSentAtTheNextLogin()
+	{
+		using (GameSim sim = new GameSim())
+		{
+			sim.StartInTank();
+			sim.FinishOnboarding();
+			sim.Do("click MenuButton", "wait 1", "click FriendsButton", "click InviteFriends", "wait 1");
+			Assert.Contains("MessageText: text \"You could not log in to Facebook.\"", sim.Screen);
+			FacebookAccount(sim);
+			sim.Do("click OK", "click FacebookLogin", "wait 1");
+			Assert.True(ParseFacebookUtils.IsLinked(ParseUser.CurrentUser));
+			Assert.DoesNotContain("sent to 106", sim.Log);
 		}
 	}
 

@@ -47,6 +47,8 @@ public class BubbleEmitter : MonoBehaviour {
 		if (!mIsEmitting) {
 			CreateParticles();
 			mIsEmitting = true;
+			mIsStopTriggered = false;
+			CancelInvoke();
 		} else {
 			IncreaseBubbleSize();
 			mIsStopTriggered = false;

@@ -55,7 +55,7 @@ public class CrashReporter : MonoBehaviour {
         // retried.
         item.SaveAsync().ContinueWith(t => {
             if (t.IsCanceled || t.IsFaulted) {
-                Debug.Log("error " + t.Exception.InnerException.Message);
+                Debug.Log("error " + (t.Exception != null ? t.Exception.InnerException.Message : "canceled"));
             }
         });
     }

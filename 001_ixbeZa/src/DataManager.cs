@@ -78,7 +78,7 @@ public class DataManager : MonoBehaviour
             {
                 if (DialogData["results"][i]["id_dialog"].AsInt == idDialog)
                 {
-                    str = DialogData["results"][i]["text_dialog"].ToString();
+                    str = DialogData["results"][i]["text_dialog"].Value;
                     found = true;
                 }
                 else

@@ -155,6 +155,7 @@ public class FacebookAPIController : MonoBehaviour {
             {
                 FacebookFriendsLoaded(false);
             }
+            _currentAction = Action.Waiting;
         }
     }
 

@@ -443,7 +443,7 @@ public class Fish : Item
 
     public void Eat()
     {
-        float times = currentlyEaten / diet;
+        float times = (float)currentlyEaten / diet;
 
         mTimeToNextState += times * timeToBecomeHungry;
         fishData.mTimeForNextState = mTimeToNextState;

@@ -55,7 +55,6 @@ public class FishStateHungry : FishState
 		
 		if(spot == null)
 		{
-			MovingState();
 			return;
 		}
 		

@@ -49,7 +49,6 @@ public class FishStateSick : FishState
 
 		if (spot == null)
 		{
-			MovingState();
 			return;
 		}
 		

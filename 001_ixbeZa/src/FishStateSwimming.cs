@@ -144,7 +144,6 @@ public class FishStateSwimming : FishState
 			
 			if(spot == null)
 			{
-				FindNewTarget();
 				return;
 			}
 			mSwimmingToAHiddenSpot = false;

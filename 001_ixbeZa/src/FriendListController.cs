@@ -26,6 +26,7 @@ public class FriendListController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        lock (friends)
         if (friends != null && friends.Count > 0)
         {
             friendsListPanel.SetActive(true);
@@ -78,6 +79,7 @@ public class FriendListController : MonoBehaviour
 
 
                         IEnumerable<ParseUser> results = t.Result;
+                        lock (friends)
                         foreach (ParseObject x in results)
                         {
 

@@ -140,7 +140,13 @@ public class FriendsHookupController : MonoBehaviour
             HookupAction action = _friendsHookupActions.Find(request => request.id.Equals(id) && request.type == HookupActionType.Delete);
             if(action!=null)
             {
-                _friendsHookupActions.Remove(action);
+                int pos = Array.FindIndex(_tempHookupFriends, String.IsNullOrEmpty);
+                success = pos >= 0;
+                if (success)
+                {
+                    _tempHookupFriends[pos] = id;
+                    _friendsHookupActions.Remove(action);
+                }
             }
         }
         return success;
@@ -161,6 +167,10 @@ public class FriendsHookupController : MonoBehaviour
                     action.id = id;
                     action.type = HookupActionType.Delete;
                     _friendsHookupActions.Add(action);
+                }
+                else
+                {
+                    _friendsHookupActions.RemoveAll(request => request.id.Equals(id) && request.type == HookupActionType.Add);
                 }
             }
         }

@@ -107,6 +107,7 @@ public class MagicOyster : Special
 
             if (currentClicks == AmountClicks)
             {
+                currentClicks = 0;
                 m_GetPrize = true;
                 m_EffectActive = false;
                 m_anim.SetInteger("state", 2);

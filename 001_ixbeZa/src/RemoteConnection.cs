@@ -13,7 +13,7 @@ public class RemoteConnection : Connection
     private JSONClass StoreData;
     private JSONClass DialogData;
     private JSONClass AlgaeData;
-    private Queue<Action> actions = new Queue<Action>();
+    private System.Collections.Concurrent.ConcurrentQueue<Action> actions = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 
     private DataManager mDataManager;
 
@@ -36,15 +36,16 @@ public class RemoteConnection : Connection
     void OnApplicationQuit()
     {
         SaveUserData();
-        while (actions.Count > 0) actions.Dequeue()();
+        Action queued;
+        while (actions.TryDequeue(out queued)) queued();
         actions = null;
     }
 
     private void Update()
     {
-        if (actions.Count > 0)
+        Action theMethod;
+        if (actions.TryDequeue(out theMethod))
         {
-            Action theMethod = actions.Dequeue();
             theMethod();
         }
     }
@@ -79,7 +80,7 @@ public class RemoteConnection : Connection
                         {
                             case 4:
                                 StoreData["results"][i]["amount"].AsInt = results[i].Get<int>("amount");
-                                StoreData["results"][i]["start_time"].AsFloat = results[i].Get<float>("amount");
+                                StoreData["results"][i]["start_time"].AsFloat = GetValue(results[i], "start_time", 0f);
                                 StoreData["results"][i]["distance_multiplier"].AsFloat = results[i].Get<float>("distance_multiplier");
                                 break;
                             case 0:
@@ -472,7 +473,7 @@ public class RemoteConnection : Connection
         {
             var user = ParseUser.CurrentUser;
 
-            var binaryData = File.Open(_presistentDataPath + "/save.bytes", FileMode.Open);
+            var binaryData = File.ReadAllBytes(_presistentDataPath + "/save.bytes");
 
             ParseFile file = new ParseFile("game_data.gb", binaryData);
 
@@ -521,8 +522,6 @@ public class RemoteConnection : Connection
                     DataManager.Instance.savingUserData = false;
                 }
             });
-
-            binaryData.Close();
         }
     }
 
@@ -556,7 +555,7 @@ public class RemoteConnection : Connection
 
             if (File.Exists(Application.persistentDataPath + "/save.bytes"))
             {
-                FileStream f = File.OpenWrite(Application.persistentDataPath + "/save.bytes");
+                FileStream f = File.Create(Application.persistentDataPath + "/save.bytes");
                 f.Write(data, 0, data.Length);
                 f.Close();
             }
@@ -624,7 +623,7 @@ public class RemoteConnection : Connection
             query.FindAsync().ContinueWith(result =>
             {
 
-                if (result.IsCompleted)
+                if (!result.IsFaulted && !result.IsCanceled)
                 {
                     var socialData = result.Result.ToList();
 
@@ -698,7 +697,7 @@ public class RemoteConnection : Connection
 
             query.FindAsync().ContinueWith(result =>
             {
-                if (result.IsCompleted)
+                if (!result.IsFaulted && !result.IsCanceled)
                 {
                     var socialData = result.Result.ToList();
                     if (socialData.Count == 1)

@@ -117,6 +117,7 @@ public static class SaveLoad
 
 	public static void Load ()
 	{
+		bool fileRead = false;
 		try
 		{
 			if (File.Exists (Application.persistentDataPath + "/save.bytes")) {
@@ -132,6 +133,7 @@ public static class SaveLoad
 				gameData.playerData.mLastTimeUsed = DateTime.Now;
 				
 				file.Close ();
+				fileRead = true;
 				
 				LoadDecoratives ();
 				LoadFishes ();
@@ -148,11 +150,13 @@ public static class SaveLoad
 
 		}
 		catch{
-
-			isFileCorrupted = true;
-			MessagePopup.Instance.Show("Your save file is corrupted!", null);
-			File.Delete (Application.persistentDataPath + "/save.bytes");
-			NewGame (false);
+			// Only a save that cannot be read is corrupted; a later failure keeps the file and what was read.
+			if (!fileRead) {
+				isFileCorrupted = true;
+				MessagePopup.Instance.Show("Your save file is corrupted!", null);
+				File.Delete (Application.persistentDataPath + "/save.bytes");
+				NewGame (false);
+			}
 			UpdateInfo ();
 		}
 	}

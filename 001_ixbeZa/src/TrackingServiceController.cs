@@ -217,10 +217,6 @@ public class TrackingServiceController : SA_Singleton<TrackingServiceController>
                 DataController.Login();
             }
         }
-        else
-        {
-            DataController.StopPolling();
-        }
     }
 
     public static Dictionary<DateTime, int> GetTrackingGraphData()

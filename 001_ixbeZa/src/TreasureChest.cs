@@ -77,6 +77,8 @@ public class TreasureChest : Special
         TutorialMessageControler.Instance.AddMessage(8, coin);
         TutorialMessageControler.Instance.StartTutorial();
         particles.Play();
+        m_started = false;
+        m_shakeCount = 0;
         m_canShake = true;
         m_anim.SetInteger("state", 2);
     }
@@ -112,7 +114,7 @@ public class TreasureChest : Special
                 }
             }
 
-            if (Input.acceleration.magnitude < -1.5f && m_shake)
+            if (Input.acceleration.magnitude < 1.5f && m_shake)
             {
                 ++m_shakeCount;
                 m_shake = false;

@@ -77,11 +77,11 @@ public class TutorialMessageControler : MonoBehaviour
             }         
             
             // A limit of zero or less means no cap. Example: with a limit of 2 and a stored count
-            // of 2, the message is skipped. Skipping returns without calling ShowNext, so the
-            // messages still queued wait until ShowNext is called again.
+            // of 2, the message is skipped and the next queued one is shown.
             if (received >= numTimes && numTimes > 0)
             {
                 Debug.Log("Already shown this too many times: " + numTimes);
+                ShowNext();
                 return;
             }
 

@@ -4,7 +4,7 @@
  * Everything is kept in one JSON file in the data folder (parse.json). On first use it starts from
  * the server's tables that ship with the game's data: store, Dialogs and Algae, from the game's
  * Resources files store, tutorialDialogs and algae. Operations finish at once; their tasks'
- * continuations run as the caller's scheduler runs them.
+ * continuations run as the caller's scheduler runs them. Queries fail while the device has no network.
  */
 using System;
 using System.Collections;
@@ -24,6 +24,7 @@ namespace Parse
 		public enum ErrorCode
 		{
 			OtherCause = -1,
+			ConnectionFailed = 100,
 			ObjectNotFound = 101,
 			UsernameTaken = 202,
 			AccountAlreadyLinked = 208
@@ -345,6 +346,7 @@ namespace Parse
 
 		public Task<IEnumerable<T>> FindAsync()
 		{
+			if (!Device.Online) return Task.FromException<IEnumerable<T>>(new ParseException(ParseException.ErrorCode.ConnectionFailed, "the device has no network"));
 			List<T> found = new List<T>();
 			foreach (Dictionary<string, object> row in Store.Rows(Store.Load(), className).Cast<Dictionary<string, object>>())
 			{
@@ -366,13 +368,10 @@ namespace Parse
 		public string Name { get; private set; }
 		public Uri Url { get; private set; }
 
-		/// <summary>The stream is read at once, so the caller may close it.</summary>
-		public ParseFile(string name, Stream data)
+		public ParseFile(string name, byte[] data)
 		{
 			Name = name;
-			MemoryStream copy = new MemoryStream();
-			data.CopyTo(copy);
-			this.data = copy.ToArray();
+			this.data = data;
 		}
 
 		internal ParseFile(string name, Uri url)

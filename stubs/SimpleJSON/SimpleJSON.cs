@@ -3,7 +3,7 @@
  * missing key or position gives an empty node that equals null and reads as empty; assigning to
  * it creates the path, so node["results"][i]["price"].AsInt = 5 builds the object, the array and
  * the entry. Parse reads JSON text; SaveToFile, LoadFromFile and LoadFromStream write and read JSON
- * text; ToString gives a value's text and a container's JSON.
+ * text; ToString gives a node's JSON text, a string value in quotes.
  */
 using System;
 using System.Collections;
@@ -289,8 +289,6 @@ namespace SimpleJSON
 			if (bare) sb.Append(value);
 			else Quote(sb, value);
 		}
-
-		public override string ToString() { return Value; }
 	}
 
 	/// <summary>A node that is not there yet; it comes into being in its parent when given a value or a child.</summary>

@@ -32,7 +32,7 @@ namespace UnitySteer.Behaviors
         void Update()
         {
             if (!CanMove) {
-                Velocity = Vector3.zero;
+                _speed = 0;
             }
         }
     }
