@@ -39,7 +39,7 @@ public class BubbleParticle : MonoBehaviour {
 	}
 	
 	public void Pop() {
-		Instantiate(popParticleReference, this.transform.position, new Quaternion(0, 0, 0, 0));
+		Instantiate(popParticleReference, this.transform.position, Quaternion.identity);
 		mEmitter.RemoveParticle(this);
 	}
 }

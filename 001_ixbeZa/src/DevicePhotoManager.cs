@@ -64,6 +64,7 @@ public class DevicePhotoManager {
 
         UnityEngine.Object.DestroyImmediate(lastSelectedPhoto, true);
 
+        UnityEngine.Object.Destroy(_lastSelectedPhoto);
         _lastSelectedPhoto = squareTex;
         TextureUtils.SavePNG(_lastSelectedPhoto, LAST_SELECTED_PHOTO_RELATIVE_PATH);
     }
@@ -82,6 +83,7 @@ public class DevicePhotoManager {
     }
 
     public void ClearLastSelectedPhoto() {
+        UnityEngine.Object.Destroy(_lastSelectedPhoto);
         _lastSelectedPhoto = null;
         TextureUtils.DeletePNG(LAST_SELECTED_PHOTO_RELATIVE_PATH);
     }

@@ -32,6 +32,7 @@ public class Food : Item
 								FindReferencePosition (touch.position);
 						} else if (touch.phase == TouchPhase.Ended) {
 								StopEmitting ();
+								return;
 						}
 				}
 				if (SaveLoad.gameData.foodAmount == 0) {

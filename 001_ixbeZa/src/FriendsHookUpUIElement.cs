@@ -50,6 +50,7 @@ public class FriendsHookUpUIElement : MonoBehaviour
             Debug.Log("error loading the image");
             newSprite(null);
         }
+        www.Dispose();
     }
 
     public string GetID()

@@ -323,7 +323,7 @@ public class GameData {
 		DateTime centered = new DateTime (firstLogin.Year, firstLogin.Month, firstLogin.Day, 0, 0, 0);
 		float daysSinceFirstLogin = (float)(DateTime.Now - centered).TotalDays;
 		float expectedSteps = daysSinceFirstLogin * averageSteps;
-		float progress = (float)totalSteps / expectedSteps;
+		float progress = expectedSteps > 0 ? (float)totalSteps / expectedSteps : 0;
 		return progress;
 	}
 

@@ -344,6 +344,12 @@ public class RemoteConnection : Connection
 
             query.FindAsync().ContinueWith(t =>
             {
+                if (t.IsFaulted)
+                {
+                    DataManager.Instance.loadingUserData = false;
+                    actions.Enqueue(() => { SuccessAndErrorManager.Instance.ShowErrorMessage(SuccessAndErrorManager.ErrorType.CantLoadUserData); });
+                    return;
+                }
                 var users = t.Result.ToList();
 
                 if (users.Count == 1)
@@ -633,13 +639,13 @@ public class RemoteConnection : Connection
                     {
                         socialData[0].SaveAsync().ContinueWith(x =>
                         {
-                            if (x.IsCompleted)
+                            if (!x.IsFaulted && !x.IsCanceled)
                             {
                                 UnityEngine.Debug.Log("new entry in social data created");
                             }
-                            else if (result.IsFaulted || result.IsCanceled)
+                            else
                             {
-                                UnityEngine.Debug.Log("error " + result.Exception.InnerException.Message);
+                                UnityEngine.Debug.Log("error " + (x.Exception != null ? x.Exception.InnerException.Message : "canceled"));
 
                                 actions.Enqueue(() =>
                                 {
@@ -659,13 +665,13 @@ public class RemoteConnection : Connection
 
                         newSocialData.SaveAsync().ContinueWith(x =>
                         {
-                            if (x.IsCompleted)
+                            if (!x.IsFaulted && !x.IsCanceled)
                             {
                                 UnityEngine.Debug.Log("new entry in social data created");
                             }
-                            else if (result.IsFaulted || result.IsCanceled)
+                            else
                             {
-                                UnityEngine.Debug.Log("error " + result.Exception.InnerException.Message);
+                                UnityEngine.Debug.Log("error " + (x.Exception != null ? x.Exception.InnerException.Message : "canceled"));
 
                                 actions.Enqueue(() =>
                                 {

@@ -49,14 +49,13 @@ public static class SaveLoad
 	{
 		if (File.Exists (Application.persistentDataPath + "/saveSocialData.gd")) {
 			BinaryFormatter bf = new BinaryFormatter ();
-			FileStream file = File.Open (Application.persistentDataPath + "/saveSocialData.gd", FileMode.Open);
-			
-			socialData = (SocialData)bf.Deserialize (file);
+			using (FileStream file = File.Open (Application.persistentDataPath + "/saveSocialData.gd", FileMode.Open)) {
+				socialData = (SocialData)bf.Deserialize (file);
 
-			DataManager.Instance.LoadHookupFriends ();
+				DataManager.Instance.LoadHookupFriends ();
 
-			file.Close ();
-
+				file.Close ();
+			}
 		} else {
 			SaveSocialData();
 		}
@@ -71,13 +70,11 @@ public static class SaveLoad
 			if (File.Exists (Application.persistentDataPath + "/saveSocialData.gd")) 
 			{
 				BinaryFormatter bf = new BinaryFormatter ();
-				FileStream file = File.Open (Application.persistentDataPath + "/saveSocialData.gd", FileMode.Open);
+				using (FileStream file = File.Open (Application.persistentDataPath + "/saveSocialData.gd", FileMode.Open)) {
+					socialData = (SocialData)bf.Deserialize (file);
 
-				socialData = (SocialData)bf.Deserialize (file);
-
-
-
-				file.Close ();
+					file.Close ();
+				}
 
 				if (socialData != null )
 				{
@@ -124,15 +121,14 @@ public static class SaveLoad
 
 
 				BinaryFormatter bf = new BinaryFormatter ();
-				FileStream file = File.Open (Application.persistentDataPath + "/save.bytes", FileMode.Open);
-				
-				
-				gameData = (GameData)bf.Deserialize (file);
+				using (FileStream file = File.Open (Application.persistentDataPath + "/save.bytes", FileMode.Open)) {
+					gameData = (GameData)bf.Deserialize (file);
 
-				lastTimeUsed = gameData.playerData.mLastTimeUsed;
-				gameData.playerData.mLastTimeUsed = DateTime.Now;
+					lastTimeUsed = gameData.playerData.mLastTimeUsed;
+					gameData.playerData.mLastTimeUsed = DateTime.Now;
 				
-				file.Close ();
+					file.Close ();
+				}
 				fileRead = true;
 				
 				LoadDecoratives ();

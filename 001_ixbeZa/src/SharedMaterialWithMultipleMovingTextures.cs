@@ -55,7 +55,7 @@ public class SharedMaterialWithMultipleMovingTextures : MonoBehaviour
 		{
 			if (!AffectedMaterial.HasProperty(_movingTextures[i].textureName))
 			{
-				return;
+				continue;
 			}
 
 			Vector2 offset = AffectedMaterial.GetTextureOffset(_movingTextures[i].textureName);

@@ -109,6 +109,7 @@ public class TouchController : MonoBehaviour
                             particle.Play();
                             mSelectedGameObject = itemTouched.gameObject;
                             mTimeWhenTouchAnItem = Time.time;
+                            if (Time.time - mFirstTapTime >= doubleTapTime) mDoubleTapCount = 0;
                             ++mDoubleTapCount;
                             if (mDoubleTapCount > 1)
                             {

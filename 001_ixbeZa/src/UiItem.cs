@@ -2,7 +2,7 @@
  * One store entry, which also carries out its own purchase. TryToBuy checks money and then takes
  * one of several paths. Item 29 opens background selection, and a filter restarts the timer of an
  * owned decoration. Other items are spawned through the factory, and food or medicine is added up
- * to a cap. An affordable attempt then sends a BuyItem analytics event. LoadItemCallback places
+ * to a cap. An affordable purchase then sends a BuyItem analytics event. LoadItemCallback places
  * the spawned item by category and switches the game state. Tap sends taps either to background
  * selection or to the buy menu.
  */
@@ -103,9 +103,10 @@ public class UiItem : MonoBehaviour
                         SaveLoad.Save(false);
                     }
                     else {
-                        // At the cap nothing is charged or saved, but the method still sends the
-                        // BuyItem event and returns true.
+                        // At the cap nothing is charged or saved and no BuyItem event is sent, but
+                        // the method returns true.
                         MessagePopup.Instance.Show("Food limit reached. Can not buy more food.");
+                        return result;
                     }
                 }
 
@@ -119,6 +120,7 @@ public class UiItem : MonoBehaviour
                     }
                     else {
                         MessagePopup.Instance.Show("Medicine limit reached. Can not buy more medicine.");
+                        return result;
                     }
                 }
             }

@@ -40,6 +40,10 @@ public class WatchVideoScript : MonoBehaviour {
 		HidePanel ();
 	}
 
+	void OnDestroy() {
+		AdBuddizRewardedVideoManager.didComplete -= DidComplete;
+	}
+
 	private void DidComplete() {
 		Debug.Log ("Got video reward");
 		HudPanel.Instance.SetCoinMultiplier (2);
