@@ -92,6 +92,13 @@ public class TrackerTests
 			Assert.Equal(new[] { DateTime.Today.AddDays(-2), DateTime.Today }, Days(ev.history));
 			Assert.Equal(new[] { DateTime.Today.AddDays(-400), DateTime.Today.AddDays(-2), DateTime.Today }, Days(ev.allTime));
 
+			// Without a network each request comes back without a response.
+			Device.Online = false;
+			c.QueryForTrackingData(TrackingTypeEnum.step);
+			c.QueryForHistoricalTrackingData(TrackingTypeEnum.step, 4);
+			c.QueryForHistoricalTrackingData(TrackingTypeEnum.step, -1);
+			sim.Seconds(0.2f);
+			Assert.DoesNotContain("Exception:", sim.Log);
 		}
 	}
 
@@ -145,21 +152,29 @@ public class TrackerTests
 		}
 	}
 
-	[Fact]
-	public void FitbitExpiredTokenIsRefreshedNotSignedInAgain()
+	[Theory]
+	[InlineData("FitBit")]
+	[InlineData("Jawbone")]
+	public void ExpiredTokenIsRefreshedNotSignedInAgain(string service)
 	{
 		using (Sim sim = Start())
 		{
 			Events ev;
-			SignIn(sim, "FitBit", out ev);
-			string old = PlayerPrefs.GetString("FitBitAccessToken");
-			PlayerPrefs.SetString("FitBitTokenExpiration", DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
-			BaseDataController c = DataControllerRegistry.InitDataController("FitBit");
+			SignIn(sim, service, out ev);
+			string old = PlayerPrefs.GetString(service + "AccessToken");
+			PlayerPrefs.SetString(service + "TokenExpiration", DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+			BaseDataController c = DataControllerRegistry.InitDataController(service);
 			Events ev2 = new Events(c);
+			// Without a network the refresh fails, and the refresh token stays for the next login.
+			Device.Online = false;
+			c.Login();
+			sim.Seconds(0.2f);
+			Assert.Single(ev2.failures);
+			Device.Online = true;
 			c.Login();
 			sim.Seconds(0.2f);
 			Assert.Equal(1, ev2.logins);
-			Assert.NotEqual(old, PlayerPrefs.GetString("FitBitAccessToken"));
+			Assert.NotEqual(old, PlayerPrefs.GetString(service + "AccessToken"));
 			Assert.Single(System.Text.RegularExpressions.Regex.Matches(sim.Log, @"\[browser\] opens"));
 		}
 	}
@@ -179,6 +194,13 @@ public class TrackerTests
 			sim.Seconds(0.2f);
 			Assert.Equal(new[] { 2500 }, ev.totals);
 			Assert.Equal(new[] { DateTime.Today.AddDays(-1), DateTime.Today }, Days(ev.history));
+
+			// Without a network each request comes back without a response.
+			Device.Online = false;
+			c.QueryForTrackingData(TrackingTypeEnum.step);
+			c.QueryForHistoricalTrackingData(TrackingTypeEnum.step, 2);
+			sim.Seconds(0.2f);
+			Assert.DoesNotContain("Exception:", sim.Log);
 		}
 	}
 

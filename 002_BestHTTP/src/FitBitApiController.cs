@@ -335,6 +335,12 @@ public class FitBitApiController : BaseDataController
 	//Get the token from the returned data.
 	private void TokenRequestHandler(HTTPRequest request, HTTPResponse response)
 	{
+		// No response: the request timed out or couldn't connect.
+		if (response == null)
+		{
+			FailLogin(0, "No response");
+			return;
+		}
 		// Failure is detected by the text "error" anywhere in the body.
 		if (response.DataAsText.Contains("error"))
 		{
@@ -361,6 +367,12 @@ public class FitBitApiController : BaseDataController
 	//Handling the refreshed token here
 	private void RefreshTokenRequestHandler(HTTPRequest request, HTTPResponse response)
 	{
+		// No response: the login fails, but the refresh token is kept for the next one.
+		if (response == null)
+		{
+			base.OnLoginFailed(new TrackerFailureArgs(0, "No response"));
+			return;
+		}
 		if (response.DataAsText.Contains("error"))
 		{
 			Debug.LogWarning(response.DataAsText);
@@ -508,6 +520,11 @@ public class FitBitApiController : BaseDataController
 	//Callback for Request for activities for today.
 	private void OnRequestActivityCallback(HTTPRequest request, HTTPResponse response)
 	{
+		if (response == null)
+		{
+			Debug.LogWarning("No response in Request Activity Callback");
+			return;
+		}
 		if (response.DataAsText.Contains("error"))
 		{
 			Debug.LogWarning("Error in Request Activity Callback: " + response.DataAsText);
@@ -543,6 +560,11 @@ public class FitBitApiController : BaseDataController
 	//iterating over each day, getting the hourly steps, and then calling the historical callback
 	private void OnHourlyHistoricalActivityCallback(HTTPRequest request, HTTPResponse response)
 	{
+		if (response == null)
+		{
+			Debug.LogWarning("No response in Hourly History Request");
+			return;
+		}
 		if (response.DataAsText.Contains("error"))
 		{
 			Debug.LogWarning("Error is Hourly History Request: " + response.DataAsText);
@@ -591,6 +613,11 @@ public class FitBitApiController : BaseDataController
 	//Response for requesting daily steps.
 	private void OnHistoricalActivityCallback(HTTPRequest request, HTTPResponse response)
 	{
+		if (response == null)
+		{
+			Debug.LogWarning("No response in Historical Request");
+			return;
+		}
 		Debug.Log("History Response: " + response.DataAsText);
 		if (response.DataAsText.Contains("error"))
 		{
@@ -616,6 +643,11 @@ public class FitBitApiController : BaseDataController
 	//Retrieving the all time steps
 	private void OnAllActivityCallback(HTTPRequest request, HTTPResponse response)
 	{
+		if (response == null)
+		{
+			Debug.LogWarning("No response in Activity Request");
+			return;
+		}
 		if (response.DataAsText.Contains("error"))
 		{
 			Debug.LogWarning("Error in Activity Request: " + response.DataAsText);

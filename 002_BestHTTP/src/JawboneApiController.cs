@@ -391,6 +391,13 @@ public class JawboneApiController : BaseDataController
 
     private void TokenRequestHandler(HTTPRequest request, HTTPResponse response)
     {
+        // No response: the request timed out or couldn't connect.
+        if (response == null)
+        {
+            FailLogin(0, "No response");
+            return;
+        }
+
         // Error detection is a substring test over the whole body, so any reply text containing
         // "error" counts as a failure.
         if (response.DataAsText.Contains("error"))
@@ -412,6 +419,13 @@ public class JawboneApiController : BaseDataController
 
     private void RefreshTokenRequestHandler(HTTPRequest request, HTTPResponse response)
     {
+        // No response: the login fails, but the refresh token is kept for the next one.
+        if (response == null)
+        {
+            OnLoginFailed(new TrackerFailureArgs(0, "No response"));
+            return;
+        }
+
         if (response.DataAsText.Contains("error"))
         {
             Debug.LogWarning(response.DataAsText);
@@ -562,6 +576,11 @@ public class JawboneApiController : BaseDataController
     void OnRequestActivityCallback(HTTPRequest request, HTTPResponse response)
     {
         //Process Today's steps retrieved from api
+        if (response == null)
+        {
+            Debug.LogWarning("No response in Request Activity Callback");
+            return;
+        }
         if (response.DataAsText.Contains("error"))
         {
             Debug.LogWarning("Error in Request Activity Callback: " + response.DataAsText);
@@ -607,6 +626,11 @@ public class JawboneApiController : BaseDataController
 
     void OnHourlyHistoricalActivityCallback(HTTPRequest request, HTTPResponse response)
     {
+        if (response == null)
+        {
+            Debug.LogWarning("No response in Hourly History Request");
+            return;
+        }
         if (response.DataAsText.Contains("error"))
         {
             Debug.LogWarning("Error is Hourly History Request: " + response.DataAsText);
@@ -657,6 +681,11 @@ public class JawboneApiController : BaseDataController
 
     void OnHistoricalActivityCallback(HTTPRequest request, HTTPResponse response)
     {
+        if (response == null)
+        {
+            Debug.LogWarning("No response in Historical Request");
+            return;
+        }
         Debug.Log("History Response: " + response.DataAsText);
         if (response.DataAsText.Contains("error"))
         {
@@ -721,6 +750,11 @@ public class JawboneApiController : BaseDataController
 
     void OnAllActivityCallback(HTTPRequest request, HTTPResponse response)
     {
+        if (response == null)
+        {
+            Debug.LogWarning("No response in Activity Request");
+            return;
+        }
         if (response.DataAsText.Contains("error"))
         {
             Debug.LogWarning("Error in Activity Request: " + response.DataAsText);
