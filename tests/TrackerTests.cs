@@ -118,19 +118,39 @@ public class TrackerTests
 		}
 	}
 
-	[Fact]
-	public void FitbitRefusedSignInFailsAndDropsTokens()
+	[Theory]
+	[InlineData("FitBit", "app://fitbit")]
+	[InlineData("Jawbone", "fitquarium://jawbone")]
+	public void RefusedSignInFailsDropsTokensAndCanStartAgain(string service, string appLink)
 	{
 		using (Sim sim = Start())
 		{
-			PlayerPrefs.SetString("FitBitAccessToken", "old");
-			BaseDataController c = DataControllerRegistry.InitDataController("FitBit");
+			PlayerPrefs.SetString(service + "AccessToken", "old");
+			BaseDataController c = DataControllerRegistry.InitDataController(service);
 			Events ev = new Events(c);
 			c.Login();
-			sim.OpenApp("app://fitbit?error=access_denied");
+			sim.OpenApp(appLink + "?error=access_denied");
 			Assert.Single(ev.failures);
 			Assert.Equal(0, ev.logins);
-			Assert.False(PlayerPrefs.HasKey("FitBitAccessToken") || PlayerPrefs.HasKey("FitBitRefreshToken"));
+			Assert.False(PlayerPrefs.HasKey(service + "AccessToken") || PlayerPrefs.HasKey(service + "RefreshToken"));
+
+			// The code comes back with no network, then a reply has neither code nor error, then the page is closed
+			// by its back button (which logs out): each ends the sign-in, and the last one logs in once.
+			c.Login();
+			sim.Seconds(0.1f);
+			Device.Online = false;
+			sim.OpenApp(sim.AppLink());
+			Device.Online = true;
+			c.Login();
+			sim.OpenApp(appLink + "?state=none");
+			c.Login();
+			c.Logout();
+			c.Login();
+			sim.Seconds(0.1f);
+			sim.OpenApp(sim.AppLink());
+			Assert.Equal(3, ev.failures.Count);
+			Assert.Equal(1, ev.logins);
+			Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(sim.Log, @"\[browser\] opens").Count);
 		}
 	}
 

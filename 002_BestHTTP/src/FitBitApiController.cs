@@ -43,7 +43,7 @@ public class FitBitApiController : BaseDataController
 	private string FitBitUserId = string.Empty;
 	/// <summary>
 	/// Set while the browser sign-in is open, so repeated StartAuthProcess calls don't reopen it or
-	/// add the URL handler twice; cleared by TokenSuccess and FailLogin.
+	/// add the URL handler twice; cleared by TokenSuccess, FailLogin and Logout.
 	/// </summary>
 	private bool foundTehCodez = false;
 	private bool WaitingForAuth = false;
@@ -107,6 +107,9 @@ public class FitBitApiController : BaseDataController
 	//Call from QuaviFen to logout
 	public override void Logout()
 	{
+		// Also ends a sign-in left open (its page closed), so the next Login opens it again.
+		WaitingForAuth = false;
+		MainThreadProcessQueue.OnOpenURL -= CheckForAuthCode;
 		InvalidateToken();
 	}
 
@@ -272,6 +275,8 @@ public class FitBitApiController : BaseDataController
 			if (split.Length > 1)
 			{
 				Dictionary<string,string> parameters = GetRequestParameters(split[1]);
+				// Unsubscribes on any query-bearing reply, whatever it holds.
+				MainThreadProcessQueue.OnOpenURL -= CheckForAuthCode;
 				//check to see if the request was cancelled or it failed
 				if (parameters.ContainsKey("error"))
 				{
@@ -286,8 +291,10 @@ public class FitBitApiController : BaseDataController
 					string code = parameters["code"];
 					RequestAuthToken(code, url);
 				}
-				// Unsubscribes after any query-bearing reply, whether or not it held a code.
-				MainThreadProcessQueue.OnOpenURL -= CheckForAuthCode;
+				else
+				{
+					FailLogin();
+				}
 			}
 		}
 	}

@@ -78,7 +78,7 @@ public class JawboneApiController : BaseDataController
 	private bool foundTehCodez = false;
 	/// <summary>
 	/// Set while a browser sign-in is pending so a repeated Login does not open a second one.
-	/// TokenSuccess and FailLogin clear it.
+	/// TokenSuccess, FailLogin and Logout clear it.
 	/// </summary>
 	private bool WaitingForAuth;
 
@@ -139,6 +139,9 @@ public class JawboneApiController : BaseDataController
 	
 	public override void Logout()
 	{
+		// Also ends a sign-in left open (its page closed), so the next Login opens it again.
+		WaitingForAuth = false;
+		MainThreadProcessQueue.OnOpenURL -= CheckForAuthCode;
 		InvalidateToken();
 	}
 	
@@ -326,6 +329,9 @@ public class JawboneApiController : BaseDataController
             {
                 Dictionary<string, string> paramMap = GetRequestParameters(urlParams[1]);
 
+                //Unsubscribe here
+                MainThreadProcessQueue.OnOpenURL -= CheckForAuthCode;
+
                 if (paramMap.ContainsKey("error"))
                 {
                     Debug.LogWarning("Authentication Error: " + paramMap["error"]);
@@ -336,13 +342,14 @@ public class JawboneApiController : BaseDataController
                 if (paramMap.ContainsKey("code"))
                 {
                     string code = paramMap["code"];
-                    // Exchanges the one-time code for tokens. The handler is then detached below
-                    // so the code is used only once.
+                    // Exchanges the one-time code for tokens. The handler was detached above, so
+                    // the code is used only once.
                     RequestAuthToken(code, url);
                 }
-
-                //Unsubscribe here
-                MainThreadProcessQueue.OnOpenURL -= CheckForAuthCode;
+                else
+                {
+                    FailLogin();
+                }
             }
         }
     }
