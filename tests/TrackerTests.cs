@@ -208,6 +208,8 @@ public class TrackerTests
 			Events ev;
 			BaseDataController c = SignIn(sim, "Jawbone", out ev);
 			Assert.StartsWith("fitquarium://jawbone?code=", sim.AppLink());
+			string page = System.Text.RegularExpressions.Regex.Match(sim.Log, @"\[browser\] opens (\S+)").Groups[1].Value;
+			Assert.Equal("move_read activity", System.Web.HttpUtility.ParseQueryString(new Uri(page).Query)["scope"]);
 			Assert.Equal(1, ev.logins);
 			c.QueryForTrackingData(TrackingTypeEnum.step);
 			c.QueryForHistoricalTrackingData(TrackingTypeEnum.step, 2);

@@ -259,8 +259,7 @@ public class JawboneApiController : BaseDataController
         ActionUrl += "?response_type=code";
         ActionUrl += "&client_id=" + ClientID;
         ActionUrl += "&redirect_uri=" + Uri.EscapeDataString(CustomCallbackUrl);
-        ActionUrl += "&scope=move_read";
-        ActionUrl += "&scope=activity";
+        ActionUrl += "&scope=move_read%20activity";
         Application.OpenURL(ActionUrl);
     }
 		
