@@ -260,6 +260,30 @@ public class TrackerTests
 			Assert.Equal(Enumerable.Range(0, 4).Select(d => DateTime.Today.AddDays(-d)).Reverse(), graph.Keys.Select(k => k.Date));
 			Assert.Equal(700, graph.Values.Last());
 		}
+		// Fitbit's dated days, west of UTC, over two months: each on its own date, and only the last few days counted.
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			using (Sim sim = Start())
+			{
+				DateTime monthAgo = DateTime.Today.AddMonths(-1);
+				sim.Steps((0, 1200), (1, 3000), ((DateTime.Today - monthAgo).Days, 5000));
+				Events ev;
+				FitBitApiController c = (FitBitApiController)SignIn(sim, "FitBit", out ev);
+				c.QueryForHistoricalTrackingData(TrackingTypeEnum.step, 62);
+				sim.Seconds(0.2f);
+				c.PhysicalActivityHistoryCallback(ev.history);
+				Dictionary<DateTime, int> graph = c.GetTrackingGraphData(TrackingTypeEnum.step);
+				Assert.Equal(new[] { 0, 3000, 1200 }, new[] { graph[monthAgo], graph[DateTime.Today.AddDays(-1)], graph.GetValueOrDefault(DateTime.Today) });
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	[Fact]

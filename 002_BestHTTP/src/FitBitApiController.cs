@@ -689,14 +689,14 @@ public class FitBitApiController : BaseDataController
 			if (transResult != null && transResult.ContainsKey("value"))
 			{
 				string resultDateTime = transResult["dateTime"] as string;
-				DateTime resultTime = Convert.ToDateTime(resultDateTime).ToLocalTime();
+				DateTime resultTime = Convert.ToDateTime(resultDateTime);
 				DateTime keyDateTime = new DateTime(resultTime.Year, resultTime.Month, resultTime.Day, 0, 0, 0, 0);
 				int steps = 0;
 				foreach (DateTime key in HistoricalActivityData.Keys)
 				{
-					// Days are matched on day of month only; if none matches, a midnight key for
-					// the result's date is used with 0 steps.
-					if (key.Day == resultTime.Day)
+					// Days are matched on the date; if none matches, a midnight key for the
+					// result's date is used with 0 steps.
+					if (key.Date == resultTime.Date)
 					{
 						keyDateTime = key;
 						steps = Mathf.Max(0,HistoricalActivityData[keyDateTime]);
@@ -705,9 +705,9 @@ public class FitBitApiController : BaseDataController
 				int resultSteps = int.Parse(transResult["value"] as string);
 				// e.g. a key already holding 300 and a result of "500" becomes 800.
 				steps += resultSteps;
-				// Compares day-of-month numbers: today the 10th and a result on the 7th gives 3,
-				// so it is stored.
-				if (DateTime.Now.Day - resultTime.Day <= 4)
+				// Counts the days back: today the 10th and a result on the 7th gives 3, so it is
+				// stored.
+				if ((DateTime.Now.Date - resultTime.Date).TotalDays <= 4)
 				{
 					HistoricalActivityData[keyDateTime] = steps;
 				}

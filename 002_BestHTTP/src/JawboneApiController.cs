@@ -783,8 +783,8 @@ public class JawboneApiController : BaseDataController
     }
 
     /// <summary>
-    /// Adds each entry's value to the HistoricalActivityData bucket for the same day of month,
-    /// keeping that bucket's existing key. For example, 1200 for a day whose bucket holds 300
+    /// Adds each entry's value to the HistoricalActivityData bucket for the same date, keeping
+    /// that bucket's existing key. For example, 1200 for a day whose bucket holds 300
     /// stores 1500.
     /// </summary>
     public void PhysicalActivityHistoryCallback(List<object> activities)
@@ -795,14 +795,14 @@ public class JawboneApiController : BaseDataController
             if (currentEntry != null && currentEntry.ContainsKey("value"))
             {
                 string dateValue = currentEntry["dateTime"] as string;
-                DateTime date = System.Convert.ToDateTime(dateValue).ToLocalTime();
+                DateTime date = System.Convert.ToDateTime(dateValue);
                 DateTime midnight = new DateTime(date.Year, date.Month, date.Day, 0, 0, 0, 0);
 
 
                 int valuesTotal = 0;
                 foreach (DateTime dayTime in HistoricalActivityData.Keys)
                 {
-                    if (dayTime.Day == date.Day)
+                    if (dayTime.Date == date.Date)
                     {
                         midnight = dayTime;
                         // A negative stored total counts as 0 before the entry is added.
