@@ -144,6 +144,7 @@ public static class NetworkMonitor
             connectivityTestPassed = false;
             Debug.Log (string.Format ("Connectivity result: '{0}'", www.error));
         }
+        www.Dispose();
     }
 	
 	private static void SetNetworkEnabled()
