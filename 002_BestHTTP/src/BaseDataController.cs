@@ -20,6 +20,7 @@ public abstract class BaseDataController
 	protected SortedDictionary<DateTime, int>	HistoricalActivityData;
 
 	protected bool KeepPolling = true;
+	protected Coroutine PollingRoutine;
 
 	public virtual void InitializeNativePluginListeners() { }
 

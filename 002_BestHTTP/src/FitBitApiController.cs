@@ -143,21 +143,22 @@ public class FitBitApiController : BaseDataController
 	public override void StartPollingForTrackingData(TrackingTypeEnum type, int updateTime)
 	{
 		// Coroutines are started on the main thread, so the setup is queued there; the loop runs
-		// until StopPolling clears KeepPolling.
+		// until StopPolling stops it.
 		MainThreadProcessQueue.QueueOnMainThread(delegate ()
 		{
+			StopPolling();
 			KeepPolling = true;
 			TrackingType = type;
-			MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
+			PollingRoutine = MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
 		});
 	}
 
 	public override void StopPolling()
 	{
-		// The coroutine only checks KeepPolling after its wait, so a request sent just before this
-		// may still report.
+		// The loop is stopped at once, but a request sent just before this may still report.
 		KeepPolling = false;
 		IsPolling = false;
+		if (PollingRoutine != null) MainThreadProcessQueue.Current.StopCoroutine(PollingRoutine);
 	}
 
 	public override bool IsLoggedIn()

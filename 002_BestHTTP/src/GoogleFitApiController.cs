@@ -112,9 +112,10 @@ public class GoogleFitApiController : BaseDataController
 	{
 		MainThreadProcessQueue.QueueOnMainThread(delegate ()
 		{
+			StopPolling();
 			KeepPolling = true;
 			TrackingType = type;
-			MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
+			PollingRoutine = MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
 		});
 	}
 
@@ -122,6 +123,7 @@ public class GoogleFitApiController : BaseDataController
 	{
 		KeepPolling = false;
 		IsPolling = false;
+		if (PollingRoutine != null) MainThreadProcessQueue.Current.StopCoroutine(PollingRoutine);
 	}
 
 	public override bool IsLoggedIn()

@@ -178,18 +178,20 @@ public class JawboneApiController : BaseDataController
         // main thread. updateTime is the wait in seconds between requests.
         MainThreadProcessQueue.QueueOnMainThread(() =>
         {
+            StopPolling();
             KeepPolling = true;
             TrackingType = type;
-            MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
+            PollingRoutine = MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
         });
     }
 
     public override void StopPolling()
     {
-        // Clearing KeepPolling ends the coroutine loop after its current wait. A request already
-        // sent still completes and raises its event.
+        // The coroutine loop is stopped at once, even in its wait. A request already sent still
+        // completes and raises its event.
         KeepPolling = false;
         IsPolling = false;
+        if (PollingRoutine != null) MainThreadProcessQueue.Current.StopCoroutine(PollingRoutine);
     }
 
 

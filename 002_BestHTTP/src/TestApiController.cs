@@ -45,16 +45,17 @@ public class TestApiController : BaseDataController {
 
     public override void StartPollingForTrackingData (TrackingTypeEnum type, int updateTime)
     {
+        StopPolling();
         KeepPolling = true;
         TrackingType = type;
-        MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
+        PollingRoutine = MainThreadProcessQueue.Current.StartCoroutine(PollForActivityData(updateTime));
     }
     public override void StopPolling ()
     {
         KeepPolling = false;
-        // Clearing KeepPolling ends the loop only after its current wait finishes, while IsPolling
-        // is cleared immediately.
+        // The loop is stopped at once, even in its wait, so a later start runs only its own loop.
         IsPolling = false;
+        if (PollingRoutine != null) MainThreadProcessQueue.Current.StopCoroutine(PollingRoutine);
     }
 
     public override bool IsLoggedIn ()
