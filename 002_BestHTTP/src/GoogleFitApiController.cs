@@ -223,7 +223,8 @@ public class GoogleFitApiController : BaseDataController
 	public void DoneFetchingTodayDataFromGoogle(string stepString)
 	{
 		int steps = 0;
-		Dictionary<string, object> stepsData = Json.Decode(stepString) as Dictionary<string, object>;
+		// An empty or non-object reply has no intervals, so it counts 0.
+		Dictionary<string, object> stepsData = Json.Decode(stepString) as Dictionary<string, object> ?? new Dictionary<string, object>();
 		// The reply is keyed by interval, each holding a Steps count; e.g. 120 and 340 sum to 460.
 		foreach (string timeInterval in stepsData.Keys)
 		{
