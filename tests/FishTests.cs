@@ -103,11 +103,8 @@ public class FishTests
 	[Fact]
 	public void AtNightTheFirstFishStillCatchesTheFood()
 	{
-		string zone = Environment.GetEnvironmentVariable("TZ");
 		int offset = (23 - DateTime.UtcNow.Hour + 24) % 24;
-		Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 14 ? "+" + (24 - offset) : "-" + offset));
-		TimeZoneInfo.ClearCachedData();
-		try
+		Sim.InTimeZone("Etc/GMT" + (offset > 14 ? "+" + (24 - offset) : "-" + offset), () =>
 		{
 			using (GameSim sim = new GameSim())
 			{
@@ -118,12 +115,7 @@ public class FishTests
 				sim.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag 110 80 {0} {1} 0.3 1", fish.x, fish.y + 150), "wait 20");
 				Assert.Equal(1, PlayerPrefs.GetInt("first_fish"));
 			}
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("TZ", zone);
-			TimeZoneInfo.ClearCachedData();
-		}
+		});
 	}
 
 	[Fact]

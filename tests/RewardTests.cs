@@ -105,27 +105,15 @@ public class RewardTests
 			Assert.Equal(money + 45, data.GetMoney());
 			Assert.Equal(DateTime.Today, DateTime.Parse(PlayerPrefs.GetString("last_oyster")).Date);
 
-			// the next day it opens again and pays again
-			string zone = Environment.GetEnvironmentVariable("TZ");
-			DateTime today = DateTime.Today;
-			try
+			// the next day (the clock past midnight) it opens again and pays again
+			bool eastIsAnotherDay = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Etc/GMT-14").Date != DateTime.Today;
+			Sim.InTimeZone(eastIsAnotherDay ? "Etc/GMT-14" : "Etc/GMT+12", () =>
 			{
-				foreach (string other in new[] { "Etc/GMT-14", "Etc/GMT+12" })
-				{
-					Environment.SetEnvironmentVariable("TZ", other);
-					TimeZoneInfo.ClearCachedData();
-					if (DateTime.Today != today) break;
-				}
 				sim.Do("wait 61");
 				Assert.Contains("playing oyster_open", sim.Screen);
 				sim.Tap(oyster.gameObject);
 				Assert.Equal(money + 90, data.GetMoney());
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("TZ", zone);
-				TimeZoneInfo.ClearCachedData();
-			}
+			});
 		}
 	}
 

@@ -111,6 +111,23 @@ public class Sim : IDisposable
 
 	public void Seconds(float s) { Player.RunSeconds(s); }
 
+	/// <summary>Runs with the device's clock in the given time zone, then puts the zone back.</summary>
+	public static void InTimeZone(string zone, Action run)
+	{
+		string before = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", zone);
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", before);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+
 	/// <summary>The app link the browser's sign-in page sent the user back with, last of all.</summary>
 	public string AppLink()
 	{

@@ -46,6 +46,19 @@ public class SocialTests
 		return ParseObject.GetQuery("SocialData").WhereEqualTo("facebookId", facebookId).FindAsync().Result.Single().Get<Dictionary<string, object>>("hookupFriends");
 	}
 
+	/// <summary>Friend 101 is hooked up with this device's player and the other friends play too; the hook-up list, opened again
+	/// once the hook-ups are in, in id order.</summary>
+	static FriendsHookUpUIElement[] HookupListWith101(GameSim sim, params string[] others)
+	{
+		Player("101", 0, 0, new Dictionary<string, string> { { "100", "accepted" } });
+		foreach (string id in others) Player(id, 0, 0, new Dictionary<string, string>());
+		ParseObject mine = ParseObject.GetQuery("SocialData").WhereEqualTo("facebookId", "100").FindAsync().Result.Single();
+		mine["hookupFriends"] = new Dictionary<string, string> { { "101", "accepted" } };
+		mine.SaveAsync().Wait();
+		sim.Do("click HookupFriends", "wait 1", "click CloseHookups", "click FriendsButton", "click HookupFriends", "wait 1");
+		return UnityEngine.Object.FindObjectsOfType<FriendsHookUpUIElement>().OrderBy(f => f.GetID()).ToArray();
+	}
+
 	static GameSim LinkedTank(params (string from, string data)[] requests)
 	{
 		GameSim sim = new GameSim();
@@ -118,14 +131,7 @@ public class SocialTests
 	{
 		using (GameSim sim = LinkedTank())
 		{
-			Player("101", 0, 0, new Dictionary<string, string> { { "100", "accepted" } });
-			Player("102", 0, 0, new Dictionary<string, string>());
-			Player("103", 0, 0, new Dictionary<string, string>());
-			ParseObject mine = ParseObject.GetQuery("SocialData").WhereEqualTo("facebookId", "100").FindAsync().Result.Single();
-			mine["hookupFriends"] = new Dictionary<string, string> { { "101", "accepted" } };
-			mine.SaveAsync().Wait();
-			sim.Do("click HookupFriends", "wait 1", "click CloseHookups", "click FriendsButton", "click HookupFriends", "wait 1");
-			foreach (FriendsHookUpUIElement friend in UnityEngine.Object.FindObjectsOfType<FriendsHookUpUIElement>().Where(f => int.Parse(f.GetID()) < 104))
+			foreach (FriendsHookUpUIElement friend in HookupListWith101(sim, "102", "103").Where(f => int.Parse(f.GetID()) < 104))
 			{
 				sim.Tap(friend.toggle.gameObject);
 			}
@@ -143,13 +149,7 @@ public class SocialTests
 	{
 		using (GameSim sim = LinkedTank())
 		{
-			Player("101", 0, 0, new Dictionary<string, string> { { "100", "accepted" } });
-			foreach (string id in new[] { "102", "103", "104", "105" }) Player(id, 0, 0, new Dictionary<string, string>());
-			ParseObject mine = ParseObject.GetQuery("SocialData").WhereEqualTo("facebookId", "100").FindAsync().Result.Single();
-			mine["hookupFriends"] = new Dictionary<string, string> { { "101", "accepted" } };
-			mine.SaveAsync().Wait();
-			sim.Do("click HookupFriends", "wait 1", "click CloseHookups", "click FriendsButton", "click HookupFriends", "wait 1");
-			FriendsHookUpUIElement[] friends = UnityEngine.Object.FindObjectsOfType<FriendsHookUpUIElement>().OrderBy(f => f.GetID()).ToArray();
+			FriendsHookUpUIElement[] friends = HookupListWith101(sim, "102", "103", "104", "105");
 			foreach (int i in new[] { 0, 0, 1, 2, 3, 4, 3 }) sim.Tap(friends[i].toggle.gameObject);
 			Assert.False(friends[4].toggle.isOn);
 			sim.Do("click SendHookups", "wait 1");

@@ -261,10 +261,7 @@ public class TrackerTests
 			Assert.Equal(700, graph.Values.Last());
 		}
 		// Fitbit's dated days, west of UTC, over two months: each on its own date, and only the last few days counted.
-		string zone = Environment.GetEnvironmentVariable("TZ");
-		Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
-		TimeZoneInfo.ClearCachedData();
-		try
+		Sim.InTimeZone("Etc/GMT+5", () =>
 		{
 			using (Sim sim = Start())
 			{
@@ -278,12 +275,7 @@ public class TrackerTests
 				Dictionary<DateTime, int> graph = c.GetTrackingGraphData(TrackingTypeEnum.step);
 				Assert.Equal(new[] { 0, 3000, 1200 }, new[] { graph[monthAgo], graph[DateTime.Today.AddDays(-1)], graph.GetValueOrDefault(DateTime.Today) });
 			}
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("TZ", zone);
-			TimeZoneInfo.ClearCachedData();
-		}
+		});
 	}
 
 	[Fact]
