@@ -59,11 +59,11 @@ public abstract class Connection:MonoBehaviour {
        
     }
 
-    public virtual void DeleteHookupFriend(List<string> id)
+    public virtual void DeleteHookupFriend(List<string> ids)
     {
     }
 
-    public virtual void AddHookupFriend(List<string> id)
+    public virtual void AddHookupFriend(List<string> ids)
     {
     }
     public virtual void LoadHookupFriends()

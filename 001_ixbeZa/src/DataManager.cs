@@ -193,7 +193,7 @@ public class DataManager : MonoBehaviour
 
     public int GetSpecialReward(int idItem)
     {
-        int time = 0;
+        int reward = 0;
         if (StoreData != null)
         {
             int i = 0;
@@ -202,14 +202,14 @@ public class DataManager : MonoBehaviour
             {
                 if (StoreData["results"][i]["id_item"].AsInt == idItem)
                 {
-                    time = StoreData["results"][i]["reward"].AsInt;
+                    reward = StoreData["results"][i]["reward"].AsInt;
                     found = true;
                 }
                 else
                     i++;
             }
         }
-        return time;
+        return reward;
     }
 
     public void SingupFacebook(string user_id, string access_token, System.DateTime expiration_timestamp)
@@ -310,14 +310,14 @@ public class DataManager : MonoBehaviour
         Connections[(int)ConnectionTypes.remote].SaveUserSocialData();
     }
 
-    public void DeleteHookupFriend(List<string> id)
+    public void DeleteHookupFriend(List<string> ids)
     {
-        Connections[(int)ConnectionTypes.remote].DeleteHookupFriend(id);
+        Connections[(int)ConnectionTypes.remote].DeleteHookupFriend(ids);
     }
 
-    public void AddHookupFriend(List<string> id)
+    public void AddHookupFriend(List<string> ids)
     {
-        Connections[(int)ConnectionTypes.remote].AddHookupFriend(id);
+        Connections[(int)ConnectionTypes.remote].AddHookupFriend(ids);
     }
 
     public void LoadHookupFriends()

@@ -72,7 +72,7 @@ public sealed class DrawingUtils {
 
         int newWidth = (int)Mathf.Min(lengthW1, lengthW2);
         int newHeight = (int)Mathf.Min(lengthH1, lengthH2);
-        Texture2D texture2 = new Texture2D(texture.width, texture.height, TextureFormat.ARGB32, false);
+        Texture2D copiedTexture = new Texture2D(texture.width, texture.height, TextureFormat.ARGB32, false);
         if(newWidth > 0 && newHeight > 0) {
             Color[] pixelsMask = buffer.GetPixels(destX, destY, newWidth, newHeight, 0);
             Color[] pixelsTexture = texture.GetPixels(originX, originY, newWidth, newHeight, 0);
@@ -83,9 +83,9 @@ public sealed class DrawingUtils {
                 pixelsTexture[i] = color;
             }
             Debug.Log("newDestX = " + destX + " newDestY = " + destY + " newOriginX = " + originX + " newOriginY = " + originY + " newWidth = " + newWidth + " newHeight = " + newHeight);
-            texture2.SetPixels(originX, originY, newWidth, newHeight, pixelsTexture, 0);
-            texture2.Apply();
+            copiedTexture.SetPixels(originX, originY, newWidth, newHeight, pixelsTexture, 0);
+            copiedTexture.Apply();
         }
-        return texture2;
+        return copiedTexture;
     }
 }

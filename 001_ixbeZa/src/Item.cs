@@ -74,14 +74,14 @@ public class Item : MonoBehaviour {
 	}
 
 	public virtual void FindReferencePosition( Vector3 touchPosition ) {
-		RaycastHit[] hit;
+		RaycastHit[] hits;
 		Ray ray = Camera.main.ScreenPointToRay( touchPosition );
 
-		hit = Physics.RaycastAll (ray.origin, ray.direction, 200);
+		hits = Physics.RaycastAll (ray.origin, ray.direction, 200);
 
-		foreach (RaycastHit taco in hit) {
-            if (taco.collider.tag == "TankReference") {
-				transform.position = taco.point;
+		foreach (RaycastHit hit in hits) {
+            if (hit.collider.tag == "TankReference") {
+				transform.position = hit.point;
 			} 
 		}
     }

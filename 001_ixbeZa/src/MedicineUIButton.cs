@@ -46,7 +46,7 @@ public class MedicineUIButton : MonoBehaviour
 
     public void LoadItemCallback(Item i, Data data, ItemCategory kind)
     {
-        Medicine aux = (Medicine)i;
-        aux.Drag();
+        Medicine medicine = (Medicine)i;
+        medicine.Drag();
     }
 }
