@@ -135,7 +135,7 @@ public class FishStateSwimming : FishState
 		
 		if(hiddenSpot != null)
 		{
-			spot = hiddenSpot as Spot;
+			spot = hiddenSpot;
 			mSwimmingToAHiddenSpot = true;
 		}
 		else

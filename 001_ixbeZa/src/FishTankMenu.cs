@@ -20,8 +20,8 @@ public class FishTankMenu : MonoBehaviour
 	void Awake()
 	{
 		mSwipeComponent = openCloseButton.gameObject.GetComponent<Swipe>();
-		mSwipeComponent.OnSwipeRight += new System.Action(OnSwipeRight);
-		mSwipeComponent.OnSwipeLeft += new System.Action(OnSwipeLeft);
+		mSwipeComponent.OnSwipeRight += OnSwipeRight;
+		mSwipeComponent.OnSwipeLeft += OnSwipeLeft;
 		
 		tankButton.onClick.AddListener (OnTankButtonClick);
 

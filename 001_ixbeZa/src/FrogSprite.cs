@@ -21,7 +21,7 @@ public class FrogSprite : LuckyItem
 		Debug.Log ("Froggy went a rewardin");
 		SaveLoad.gameData.RewardMoney (goldReward);
 
-		GameObject go = GameObject.Instantiate (coinReward) as GameObject;	
+		GameObject go = GameObject.Instantiate (coinReward);	
 		go.transform.SetParent (this.transform);
 		go.transform.localPosition = Vector3.zero;
 		go.transform.SetParent (this.transform.parent);

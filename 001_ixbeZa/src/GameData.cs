@@ -239,7 +239,7 @@ public class GameData {
 			if (averageSteps > 0) {
 				moneyReward = ((float)stepsToConvert / (float)averageSteps) * 100f;
 			} else {
-				moneyReward = ((float)stepsToConvert / (float)3000f) * 100f;
+				moneyReward = ((float)stepsToConvert / 3000f) * 100f;
 			}
 		}
 

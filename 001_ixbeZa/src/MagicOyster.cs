@@ -112,7 +112,7 @@ public class MagicOyster : Special
                 m_EffectActive = false;
                 m_anim.SetInteger("state", 2);
                 gfx.Stop();
-				GameObject go = Instantiate(coinReward) as GameObject;
+				GameObject go = Instantiate(coinReward);
 				go.transform.SetParent(transform);
 				go.transform.localPosition = Vector3.zero;
                 SaveLoad.gameData.AddDebugMoney(DataManager.Instance.GetSpecialReward(id));

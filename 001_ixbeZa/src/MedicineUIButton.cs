@@ -5,7 +5,6 @@
  * shows the HUD buttons again.
  */
 using UnityEngine;
-using System;
 
 public class MedicineUIButton : MonoBehaviour
 {
@@ -29,8 +28,7 @@ public class MedicineUIButton : MonoBehaviour
     {
         if (SaveLoad.gameData != null && SaveLoad.gameData.GetMoney() >= uiItem.price)
         {
-            Action<bool> action = this.TryBuyMedicine;
-            ConfirmationPopupMessage.Instance.Show("Would you like to buy some medicine?", action, true);
+            ConfirmationPopupMessage.Instance.Show("Would you like to buy some medicine?", TryBuyMedicine, true);
         }
     }
 

@@ -146,7 +146,7 @@ public class TouchController : MonoBehaviour
                 {
                     if (plant.IsFirstTime)
                     {
-                        itemToDrag = plant as Item;
+                        itemToDrag = plant;
                         break;
                     }
                 }
@@ -159,7 +159,7 @@ public class TouchController : MonoBehaviour
                     {
                         if (decoItem.IsFirstTime)
                         {
-                            itemToDrag = decoItem as Item;
+                            itemToDrag = decoItem;
                             break;
                         }
                     }

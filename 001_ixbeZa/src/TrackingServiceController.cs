@@ -166,7 +166,7 @@ public class TrackingServiceController : SA_Singleton<TrackingServiceController>
 
         Dictionary<DateTime, int> stepsByInterval = new Dictionary<DateTime, int>();
 
-        foreach (object dictionaryObject in (List<object>)trackerHistoryEventArgs.TrackedData)
+        foreach (object dictionaryObject in trackerHistoryEventArgs.TrackedData)
         {
             Dictionary<string, object> dictionary = dictionaryObject as Dictionary<string, object>;
             if (dictionary != null && dictionary.ContainsKey("value"))

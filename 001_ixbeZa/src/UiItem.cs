@@ -84,7 +84,7 @@ public class UiItem : MonoBehaviour
                         return true;
                     }
 
-                    ItemFactory.Instance.InstantiateItem((int)id, LoadItemCallback);
+                    ItemFactory.Instance.InstantiateItem(id, LoadItemCallback);
                 }
 
                 SaveLoad.gameData.SpendMoney(price);
