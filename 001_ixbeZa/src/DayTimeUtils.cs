@@ -20,7 +20,7 @@ public static class DayTimeUtils {
             return 0;
         }
 
-        resultHours -= 6f;
+        resultHours -= HOURS_OF_DAY_ON_AM_AND_PM;
 
         float percentage = (resultHours / HOURS_OF_NIGHT_ON_AM_AND_PM) * NIGHT_PERCENTAGE_MULTIPLIER;
         if(percentage > 1) {

@@ -107,7 +107,7 @@ public class FriendsHookupController : MonoBehaviour
         }
         DeactivatePanel();
         _friendsHookupActions.Clear();
-        _tempHookupFriends = new string[4];
+        _tempHookupFriends = new string[SocialData.MAX_HOOKUP_FRIENDS_LIMIT];
     }
 
     public bool AddFriend(string id)
@@ -116,7 +116,7 @@ public class FriendsHookupController : MonoBehaviour
         if(!SaveLoad.socialData.IsFriendHookup(id))
         {
             int pos = 0;
-            while (!success && pos < 4)
+            while (!success && pos < SocialData.MAX_HOOKUP_FRIENDS_LIMIT)
             {
                 //Si el espacio esta vacio agrega al friend
                 if (String.IsNullOrEmpty(_tempHookupFriends[pos]))
@@ -155,7 +155,7 @@ public class FriendsHookupController : MonoBehaviour
     public void DeleteFriend(string id)
     {
         bool success = false;
-        for (int pos = 0; pos < 4 && !success;pos++)
+        for (int pos = 0; pos < SocialData.MAX_HOOKUP_FRIENDS_LIMIT && !success;pos++)
         {
             if (!String.IsNullOrEmpty(_tempHookupFriends[pos]) && _tempHookupFriends[pos].Equals(id))
             {

@@ -950,8 +950,8 @@ public class RemoteConnection : Connection
                         var dictOtherUser = socialData[0].Get<Dictionary<string, object>>("hookupFriends").ToDictionary(k => k.Key, k => k.Value.ToString());
                         var dictMyUser = socialData[1].Get<Dictionary<string, object>>("hookupFriends").ToDictionary(k => k.Key, k => k.Value.ToString());
 
-                        if (NumberOfHookupFriends("accepted", dictOtherUser) < 4 
-                            && NumberOfHookupFriends("accepted", dictMyUser) < 4 )
+                        if (NumberOfHookupFriends("accepted", dictOtherUser) < SocialData.MAX_HOOKUP_FRIENDS_LIMIT 
+                            && NumberOfHookupFriends("accepted", dictMyUser) < SocialData.MAX_HOOKUP_FRIENDS_LIMIT )
                         {
                             if (socialData[0].Get<string>("facebookId").Equals(id))
                             {
