@@ -9,7 +9,7 @@ public class CameraControllerOrientation : MonoBehaviour
     void Start()
     {
         m_screenOrientation = Screen.orientation;
-        if (m_screenOrientation == ScreenOrientation.LandscapeLeft || m_screenOrientation == ScreenOrientation.LandscapeLeft || m_screenOrientation == ScreenOrientation.LandscapeRight)
+        if (m_screenOrientation == ScreenOrientation.LandscapeLeft || m_screenOrientation == ScreenOrientation.LandscapeRight)
         {
             landscapeMode.SetActive(true);
             portraitMode.SetActive(false);
@@ -26,7 +26,7 @@ public class CameraControllerOrientation : MonoBehaviour
         if (m_screenOrientation != Screen.orientation)
         {
             m_screenOrientation = Screen.orientation;
-            if (m_screenOrientation == ScreenOrientation.LandscapeLeft || m_screenOrientation == ScreenOrientation.LandscapeLeft || m_screenOrientation == ScreenOrientation.LandscapeRight)
+            if (m_screenOrientation == ScreenOrientation.LandscapeLeft || m_screenOrientation == ScreenOrientation.LandscapeRight)
             {
                 landscapeMode.SetActive(true);
                 portraitMode.SetActive(false);
