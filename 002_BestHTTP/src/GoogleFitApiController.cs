@@ -298,9 +298,9 @@ public class GoogleFitApiController : BaseDataController
 
 	public void BuildActivityRecordList(Dictionary<string, object> activities)
 	{
-		foreach (string dict in activities.Keys)
+		foreach (string timeInterval in activities.Keys)
 		{
-			Dictionary<string, object> activity = activities[dict] as Dictionary<string, object>;
+			Dictionary<string, object> activity = activities[timeInterval] as Dictionary<string, object>;
 			if (activity != null)
 			{
 				// Entries without Steps are skipped; each kept one becomes a dateTime/value pair,

@@ -496,10 +496,10 @@ public class JawboneApiController : BaseDataController
     {
         HTTPRequest request = new HTTPRequest(new Uri(url),verb,callback);
 
-        string FitbitTokenHeader = string.Empty;
-        FitbitTokenHeader = "Bearer " + accessToken;
+        string authHeader = string.Empty;
+        authHeader = "Bearer " + accessToken;
 
-        request.SetHeader("Authorization", FitbitTokenHeader);
+        request.SetHeader("Authorization", authHeader);
 
         request.Send();
     }

@@ -8,9 +8,9 @@ using System.Collections.Generic;
 public class TrackerHistoryEventArgs : EventArgs {
     private List<object> trackedData;
     private TrackingTypeEnum type;
-    public TrackerHistoryEventArgs( List<object> i , TrackingTypeEnum t) {
-        this.trackedData = i;
-        this.type = t;
+    public TrackerHistoryEventArgs( List<object> trackedDataArg , TrackingTypeEnum typeArg) {
+        this.trackedData = trackedDataArg;
+        this.type = typeArg;
     }
     public List<object> TrackedData {
         get { return this.trackedData; }
