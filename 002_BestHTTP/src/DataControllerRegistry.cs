@@ -91,7 +91,7 @@ public class DataControllerRegistry {
 				continue;
 			} 
 			else if (vals.ContainsKey("platform")) {
-				RuntimePlatform platform = (RuntimePlatform)(int)vals["platform"];
+				RuntimePlatform platform = (RuntimePlatform)vals["platform"];
 				if (platform == Application.platform) {
 					ret.Add(kv.Key);
 				}
@@ -110,7 +110,7 @@ public class DataControllerRegistry {
 		if (_registry.ContainsKey (serviceName)) {
 			Dictionary<string, object> vals = (Dictionary<string, object>)_registry[serviceName];
 			
-			icon = (Sprite)Resources.Load<Sprite>((string)vals["icon"]);
+			icon = Resources.Load<Sprite>((string)vals["icon"]);
 		}
 		
 		return icon;

@@ -120,8 +120,7 @@ public class TestApiController : BaseDataController {
             // The bound is redrawn on every check and is at least 1, so j values 0 and 1 always
             // pass. Each day therefore gets at least two entries.
             for (var j = 0; j <= Random.Range (1, 100); j++) {
-                var backCount = i;
-                var date    = DateTime.Now.AddDays (-backCount);
+                var date    = DateTime.Now.AddDays (-i);
                 // Hours fall in 1 to 23 and minutes and seconds in 1 to 59, so midnight and zero
                 // minutes or seconds never appear.
                 var dateAdj = new DateTime (date.Year, date.Month, date.Day, Random.Range (1, 24), Random.Range (1, 60), Random.Range (1, 60), 0);
