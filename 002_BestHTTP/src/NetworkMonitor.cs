@@ -44,7 +44,7 @@ public static class NetworkMonitor
 		set { networkTestEnabled = value; }
 	}
 	
-	private static float networkTestDelay = 1.0f;
+	private static float networkTestDelay = minNetworkTestDelay;
 	
 	public static void Initialize()
 	{
